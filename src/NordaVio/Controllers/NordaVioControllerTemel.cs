@@ -1,0 +1,37 @@
+using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Threading.Tasks;
+using NordaVio.Islemci;
+
+namespace NordaVio.Controllers
+{
+    public abstract class NordaVioControllerTemel : ControllerBase
+    {
+        protected readonly NordaVio.Servis.UnitOfWork _u;
+
+        public NordaVioControllerTemel(NordaVio.Servis.UnitOfWork u)
+        {
+            _u = u;
+        }
+
+        protected async Task<IslemSonucu<T>> IslemYap<T>(Func<Task<T>> func)
+        {
+            var islemSonucu = await _u.IslemServis.IslemYap(func); return islemSonucu;
+        }
+
+        protected async Task<IslemSonucu> IslemYap(Func<Task> func)
+        {
+            var islemSonucu = await _u.IslemServis.IslemYap(func); return islemSonucu;
+        }
+
+        protected IslemSonucu<T> IslemYap<T>(Func<T> func)
+        {
+            return _u.IslemServis.IslemYap(func);
+        }
+
+        protected IslemSonucu IslemYap(Action func)
+        {
+            return _u.IslemServis.IslemYap(func);
+        }
+    }
+}
