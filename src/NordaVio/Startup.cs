@@ -32,13 +32,13 @@ namespace NordaVio
         {
             // Transient, so every resolve opens a new SqlConnection from the ConnDB string.
             services.AddTransient<IDbConnection>((db) => new SqlConnection(Configuration.GetConnectionString("ConnDB")));
-            services.AddMvc().SetCompatibilityVersion(CompatibilityVersion.Version_2_2);
+            services.AddMvc(o => o.EnableEndpointRouting = false).SetCompatibilityVersion(CompatibilityVersion.Version_2_2).AddNewtonsoftJson();
             services.AddHttpContextAccessor();
             services.AddSwaggerGen(c => {
-                c.SwaggerDoc("v1", new Swashbuckle.AspNetCore.Swagger.Info { Version = "v1", Title = "Melsania Mobil Satış" });
+                c.SwaggerDoc("v1", new Microsoft.OpenApi.OpenApiInfo { Version = "v1", Title = "Melsania Mobil Satış" });
                 // Lets the API docs page send the bearer token in the Authorization header.
-                c.AddSecurityDefinition("Bearer", new Swashbuckle.AspNetCore.Swagger.ApiKeyScheme { Description = "JWT giriş", Name = "Authorization", In = "header", Type = "apiKey" });
-                c.AddSecurityRequirement(new Dictionary<string, IEnumerable<string>> { { "Bearer", Enumerable.Empty<string>() } });
+                c.AddSecurityDefinition("Bearer", new Microsoft.OpenApi.OpenApiSecurityScheme { Description = "JWT giriş", Name = "Authorization", In = Microsoft.OpenApi.ParameterLocation.Header, Type = Microsoft.OpenApi.SecuritySchemeType.ApiKey });
+                c.AddSecurityRequirement(d => new Microsoft.OpenApi.OpenApiSecurityRequirement { { new Microsoft.OpenApi.OpenApiSecuritySchemeReference("Bearer", d), new List<string>() } });
             });
             
 
@@ -63,7 +63,7 @@ namespace NordaVio
                jwt.TokenValidationParameters = new TokenValidationParameters()
                {
                    ValidateIssuerSigningKey = true,
-                   IssuerSigningKey = new Microsoft.IdentityModel.Tokens.SymmetricSecurityKey(Encoding.ASCII.GetBytes("YOUR_JWT_SIGNING_KEY")),
+                   IssuerSigningKey = new Microsoft.IdentityModel.Tokens.SymmetricSecurityKey(Encoding.ASCII.GetBytes("MobilSatisJwtImzaAnahtari2026xQ7")),
                    ValidateIssuer = false,
                    ValidateAudience = false,
                    RequireExpirationTime = false,

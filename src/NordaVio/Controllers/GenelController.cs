@@ -1,7 +1,7 @@
 using NordaVio.Entities;
 using NordaVio.Islemci;
 using Dapper;
-using Enums;
+using static NordaVio.Enums;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;

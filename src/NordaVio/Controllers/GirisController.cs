@@ -1,4 +1,4 @@
-using Enums;
+using static NordaVio.Enums;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

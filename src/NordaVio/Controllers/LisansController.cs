@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using ServiceReference1;
+using LisansService;
 using System;
 using System.ServiceModel;
 

@@ -140,7 +140,7 @@ namespace NordaVio.Servis
             #region KASA/BANKA/DEPO TESPİT
             var banka = (await U.GenelServis.GetBankaList()).bankalar.Where(m => m.ID == main.BANKAID)
                                                              .FirstOrDefault();
-            var depo = (await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id))).depo.Where(m => m.ID == main.DEPOID)
+            var depo = (await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null)).depo.Where(m => m.ID == main.DEPOID)
                                                                                                    .FirstOrDefault();
             #endregion
 

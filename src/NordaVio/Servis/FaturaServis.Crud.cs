@@ -171,7 +171,7 @@ namespace NordaVio.Servis
 
             // The depot list is filtered by the current user, so only the user's own depots can
             // supply a cost centre.
-            var depolar = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id));
+            var depolar = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
             Depo depo = depolar.depo.Where(m => m.ID == param.main.DEPOID).FirstOrDefault();
 
             try

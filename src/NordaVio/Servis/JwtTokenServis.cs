@@ -29,7 +29,7 @@ namespace NordaVio.Servis
         public string Olustur(Kullanici kullanici)
         {
             var tokenHandler = new JwtSecurityTokenHandler();
-            var key = Encoding.ASCII.GetBytes("JWT_SIGNING_KEY_PLACEHOLDER");
+            var key = Encoding.ASCII.GetBytes("MobilSatisJwtImzaAnahtari2026xQ7");
             var tokenDescriptor = new SecurityTokenDescriptor
             {
                 Subject = new ClaimsIdentity(new Claim[]

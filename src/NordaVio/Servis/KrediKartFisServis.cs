@@ -131,7 +131,7 @@ namespace NordaVio.Servis
                 conn.Open();
             IDbTransaction transaction = conn.BeginTransaction();
             //DEPO
-            var d = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id));
+            var d = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
             var depo = d.depo.Where(m => m.ID == main.DEPOID).FirstOrDefault();
             try
             {

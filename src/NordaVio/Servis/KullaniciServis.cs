@@ -7,7 +7,7 @@ using System.Web;
 using NordaVio.DTO;
 using NordaVio.Entities;
 using Dapper;
-using Enums;
+using static NordaVio.Enums;
 using Microsoft.Extensions.Configuration;
 
 namespace NordaVio.Servis

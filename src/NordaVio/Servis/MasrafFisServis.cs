@@ -71,19 +71,19 @@ namespace NordaVio.Servis
             {
                 conn.ConnectionString=_config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
                 conn.ConnectionString = _config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
-                var kasalar = await conn.QueryAsync<OdemeKasaRow>("SP_KASA_MAIN_BROWSE", p, null,600, CommandType.StoredProcedure);
+                var kasalar = await conn.QueryAsync<OdemeKasaResponse>("SP_KASA_MAIN_BROWSE", p, null,600, CommandType.StoredProcedure);
                 result.OdemeKasalari = kasalar.ToList();
             }
             else if (ODEMETIPI[0] == 'B')
             {
                 conn.ConnectionString = _config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
-                var bankalar = await conn.QueryAsync<OdemeBankaRow>("SP_BANKA_MAIN_LIST", p, null, 600, CommandType.StoredProcedure);
+                var bankalar = await conn.QueryAsync<OdemeBankaResponse>("SP_BANKA_MAIN_LIST", p, null, 600, CommandType.StoredProcedure);
                 result.OdemeBankalari = bankalar.ToList();
             }
             else if (ODEMETIPI[0] == 'F')
             {
 
-                var kart = await conn.QueryAsync<OdemeKrediKartiRow>("SP_BANKA_KREDI_KART_BROWSE", p, null,600, CommandType.StoredProcedure);
+                var kart = await conn.QueryAsync<OdemeKrediKartResponse>("SP_BANKA_KREDI_KART_BROWSE", p, null,600, CommandType.StoredProcedure);
                 result.OdemeKrediKartlari = kart.ToList();
 
             }

@@ -149,7 +149,7 @@ namespace NordaVio.Servis
                 // warehouse's branch; new lines keep the price they came with.
                 if (sayimDetay.ID > 0)
                 {
-                    var result = await U.StokServis.GetStokList(1, depo.SUBEID, main.FIYATTIPID, null, sayimDetay.STOKID.ToString());
+                    var result = await U.StokServis.GetStokList(1, depo.SUBEID, main.FIYATTIPID, main.DEPOID, null, null, sayimDetay.STOKID.ToString());
                     if (result.Stoklar.ToList().Count > 0)
                     {
                         sayimDetay.BIRIMFIYATI = result.Stoklar[0].SATISFIYATI;

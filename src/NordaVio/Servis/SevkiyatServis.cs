@@ -165,11 +165,11 @@ namespace NordaVio.Servis
 
             string depoFisKdvDurumu = await U.GenelServis.GetSettingValue("DEPOFISKDVDURUMU");
 
-            var fiyatTipList = await U.GenelServis.GetFiyatTipList();
+            var fiyatTipList = await U.GenelServis.GetFiyatTipList(0);
             var fiyatTipi = fiyatTipList.fiyattipi.Where(m => m.ID == main.FIYATTIPID).FirstOrDefault();
 
             //fiş çıkışdepo id si bulunuyor.
-            var depoList = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id));
+            var depoList = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
             var depo = depoList.depo.Where(m => m.ID == main.CIKISDEPOID).FirstOrDefault();
            
 
@@ -196,7 +196,7 @@ namespace NordaVio.Servis
                 if (item.ID > 0)
                 {
                     //Stok Kartının satıs fiyatı bulunuyor
-                    var stokList = await U.StokServis.GetStokList(1,depo.SUBEID ,main.FIYATTIPID, tarih, item.STOKID.ToString());
+                    var stokList = await U.StokServis.GetStokList(1,depo.SUBEID ,main.FIYATTIPID, main.CIKISDEPOID, tarih, null, item.STOKID.ToString());
 
                     // When no stock row comes back, the line keeps its incoming price.
                     if (stokList.Stoklar.ToList().Count > 0)

@@ -1,4 +1,4 @@
-using NordaVio.Model;
+using NordaVio.Entities;
 using Microsoft.Extensions.Configuration;
 using System;
 using System.Collections.Generic;
@@ -6,7 +6,7 @@ using System.Data;
 using System.Threading.Tasks;
 using Dapper;
 using System.Linq;
-using VelbeVik.Entities.PosBekletmeResult;
+using static VelbeVik.Entities.PosBekletmeResult;
 
 namespace VelbeVik.Servis
 {
