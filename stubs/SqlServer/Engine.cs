@@ -49,6 +49,7 @@ public sealed partial class SqlServerStandIn
         Db.Open();
         Db.CreateFunction<string, object>("raise_error", m => throw new InvalidOperationException(raised = m ?? "raise_error"));
         Db.CreateFunction("getdate", () => DateText(DateTime.Now));
+        Db.CreateFunction("app_name", () => App ?? "");
         Db.CreateFunction("split_has", (string list, object v) =>
             list != null && v is not (null or DBNull) && list.Split(',').Any(x => x.Trim() == Convert.ToString(v, Inv)) ? 1L : 0L);
         foreach (var f in Files(dir, "tables*.sql")) Exec(File.ReadAllText(f));

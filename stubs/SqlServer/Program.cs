@@ -38,6 +38,7 @@ public sealed partial class SqlServerStandIn : IDisposable
     {
         Load(dataDir);
         listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true); // restart on the same port
         listener.Start();
         new Thread(Accept) { IsBackground = true }.Start();
     }
@@ -158,8 +159,13 @@ public sealed partial class SqlServerStandIn : IDisposable
         foreach (var x in data) o.Write(x);
     }
 
+    // The connection's Application Name from LOGIN7, read by the procedures as app_name(); each
+    // connection is served on its own thread.
+    [ThreadStatic] internal static string App;
+
     static void Login(BinaryWriter o, byte[] d)
     {
+        App = Encoding.Unicode.GetString(d, BitConverter.ToUInt16(d, 48), BitConverter.ToUInt16(d, 50) * 2);
         int ib = BitConverter.ToUInt16(d, 68), cch = BitConverter.ToUInt16(d, 70);
         EnvString(o, 1, cch > 0 ? Encoding.Unicode.GetString(d, ib, cch * 2) : "master");
         Env(o, 7, Collation, Array.Empty<byte>());

@@ -3,6 +3,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SqlServer;
@@ -25,10 +26,11 @@ namespace NordaVio.Tests
         private static readonly Lazy<WebApplicationFactory<NordaVio.Program>> App = new(() =>
         {
             var app = new WebApplicationFactory<NordaVio.Program>().WithWebHostBuilder(b =>
-            {
-                b.UseSetting("ConnectionStrings:ConnDB", $"Data Source=127.0.0.1,{SqlPort};Initial Catalog=ERP;User ID=mobil;Password=mobil;Encrypt=false");
-                b.UseSetting("Ayarlar:YazdirmaYolu", Path.Combine(Root, "src/NordaVio/Raporlar") + "/");
-            });
+                b.ConfigureAppConfiguration(c => c.AddInMemoryCollection(new Dictionary<string, string>
+                {
+                    ["ConnectionStrings:ConnDB"] = $"Data Source=127.0.0.1,{SqlPort};Initial Catalog=ERP;User ID=mobil;Password=mobil;Encrypt=false",
+                    ["Ayarlar:YazdirmaYolu"] = Path.Combine(Root, "src/NordaVio/Raporlar") + "/",
+                })));
             app.CreateClient().Dispose();
             return app;
         });
@@ -51,12 +53,13 @@ namespace NordaVio.Tests
 
         /// <summary>Changes a setting of the running app (Ayarlar are read at each call).</summary>
         public void Setting(string key, string value) =>
-            ((Microsoft.Extensions.Configuration.IConfiguration)Factory.Services.GetService(typeof(Microsoft.Extensions.Configuration.IConfiguration)))[key] = value;
+            ((IConfiguration)Factory.Services.GetService(typeof(IConfiguration)))[key] = value;
 
         public (HttpStatusCode, JToken) Login(string kod, string sifre)
         {
             var r = Factory.CreateClient().PostAsync("api/kullanici/Giris", Json(new { Kod = kod, Sifre = sifre })).Result;
-            return (r.StatusCode, JToken.Parse(r.Content.ReadAsStringAsync().Result));
+            var text = r.Content.ReadAsStringAsync().Result;
+            return (r.StatusCode, JToken.Parse(text));
         }
 
         public static StringContent Json(object body) => new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
