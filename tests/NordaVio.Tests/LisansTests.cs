@@ -46,5 +46,15 @@ namespace NordaVio.Tests
             Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
             Assert.Equal("Lisansa Kullanıcı Tanımı Yapılmamış.! SeriNo : " + string.Concat(seriNos.Select(s => s + "#")), r.Content.ReadAsStringAsync().Result);
         }
+
+        [Fact]
+        public void LisansKeyKontrolFindsNoKeyAndRefusesAnInvalidOne()
+        {
+            Assert.Equal("Ayarlarda LisansKey Parametresi Belirtilmemiş.!", (string)f.Get("api/Stok/LisansKeyKontrol")["sonuc"]);
+            // Not a valid key: base64 of base64 of "9999#X", whose licence number is not the app's.
+            f.Setting("Ayarlar:LisansKey", "T1RrNU9TTlk=");
+            try { Assert.Equal("Lisans Key Hatalı.!", (string)f.Get("api/Stok/LisansKeyKontrol")["sonuc"]); }
+            finally { f.Setting("Ayarlar:LisansKey", null); }
+        }
     }
 }

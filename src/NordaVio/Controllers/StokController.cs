@@ -22,6 +22,12 @@ namespace NordaVio.Controllers
             return await IslemYap(() => _u.StokServis.GetStokKontrolList(stoklar));
         }
 
+        [HttpGet("LisansKeyKontrol")]
+        public async Task<IslemSonucu<string>> LisansKeyKontrol()
+        {
+            return await IslemYap(() => _u.StokServis.LisansKeyKontrol());
+        }
+
         [HttpGet("GetStokList")]
         public async Task<IslemSonucu<StokResult>> GetStokList(int PageNumber, int SubeID, int? FiyatTipID, int DepoID, DateTime? LastDate, int? KategoriID, string StokIds = "", bool BakiyeAll = false)
         {
