@@ -126,9 +126,7 @@ namespace VelbeVik.Servis
                 {
                     p = new DynamicParameters();
 
-                    // The line's own FISID is sent, not the mainId returned above, so the caller
-                    // must already link each line to its header.
-                    p.Add("@FISID", item.FISID);
+                    p.Add("@FISID", mainId);
                     p.Add("@SATIRNO", item.SATIRNO);
                     p.Add("@TIP", item.TIP);
                     p.Add("@PLUNO", item.PLUNO);
