@@ -52,6 +52,14 @@ public sealed partial class SqlServerStandIn
         Db.CreateFunction("app_name", () => App ?? "");
         Db.CreateFunction("split_has", (string list, object v) =>
             list != null && v is not (null or DBNull) && list.Split(',').Any(x => x.Trim() == Convert.ToString(v, Inv)) ? 1L : 0L);
+        // exec_sql(sql, args...): runs SQL text that a caller sends by design (SP_FIND_ID), args bound to ?1, ?2 ...
+        Db.CreateFunction("exec_sql", (object[] a) =>
+        {
+            using var c = Db.CreateCommand();
+            c.CommandText = (string)a[0];
+            for (int i = 1; i < a.Length; i++) c.Parameters.AddWithValue("?" + i, a[i] ?? DBNull.Value);
+            return c.ExecuteScalar();
+        });
         foreach (var f in Files(dir, "tables*.sql")) Exec(File.ReadAllText(f));
         foreach (var f in Files(dir, "procedures*.sql"))
             foreach (var block in Regex.Split(File.ReadAllText(f), @"^\s*GO\s*$", IC | RegexOptions.Multiline))

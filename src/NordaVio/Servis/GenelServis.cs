@@ -491,7 +491,7 @@ namespace NordaVio.Servis
         public string YaziIle(double ToplamTutar)
         {
             string sDeger, Lira, LKurus = "";
-            string[] BH = { "", "BİR", "İKİ", "Üç", "DÖRT", "BEŞ", "ALTI", "YEDİ", "SEKİZ", "DOKUZ" };
+            string[] BH = { "", "BİR", "İKİ", "ÜÇ", "DÖRT", "BEŞ", "ALTI", "YEDİ", "SEKİZ", "DOKUZ" };
             string[] OS = { "", "ON", "YİRMİ", "OTUZ", "KIRK", "ELLİ", "ALTMIŞ", "YETMİŞ", "SEKSEN", "DOKSAN" };
             string[] UL = { "KATRİLYON", "TRİLYON", "MİLYAR", "MİLYON", "BİN", "" };
             // F2 rounds to two kuruş digits. The replace makes the decimal separator a comma
