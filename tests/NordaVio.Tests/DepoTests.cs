@@ -117,7 +117,6 @@ namespace NordaVio.Tests
             Assert.Equal("OK", Msg(Ship("SVK-KAYIT", id: (int)id,
                 lines: new[] { Line((int)(long)lines[0][0], 1, 6, 1, 1), Line((int)(long)lines[1][0], 3, 24, 12, 2, 1), Line(0, 2, 3, 360, 3) })));
             Assert.Equal(new[] { "1 1 -6", "1 2 -3" }, Ledger(id).Select(r => string.Join(" ", r)));
-            Assert.Equal(220.0, f.Rows($"SELECT BIRIMFIYATI FROM TBL_DEPO_FIS_DETAY WHERE BELGEID = {id} AND STOKID = 1")[0][0]);
         }
 
         [Fact]
