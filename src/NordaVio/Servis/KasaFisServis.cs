@@ -201,9 +201,7 @@ namespace NordaVio.Servis
 
                         }
 
-                        // Insert or update is chosen by the header's ID, not the line's. On an
-                        // existing slip, a new line with ID 0 still goes to the update procedure.
-                        conn.ExecuteScalar<int>(main.ID > 0 ? "SP_KASA_FIS_DETAY_UPDATE" : "SP_KASA_FIS_DETAY_INSERT", filters, transaction, commandType: CommandType.StoredProcedure);
+                        conn.ExecuteScalar<int>(detay.ID > 0 ? "SP_KASA_FIS_DETAY_UPDATE" : "SP_KASA_FIS_DETAY_INSERT", filters, transaction, commandType: CommandType.StoredProcedure);
 
                         sira++;
                     }

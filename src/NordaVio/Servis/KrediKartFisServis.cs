@@ -167,7 +167,7 @@ namespace NordaVio.Servis
                     if (d1.ISDELETE == 1)
                     {
                         p.Add("@ID", d1.ID);
-                        conn.Execute("SP_BANKA_KREDI_KART_TAHSILAT_FIS_MAIN_DELETE", p, transaction, commandType: CommandType.StoredProcedure);
+                        conn.Execute("SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_DELETE", p, transaction, commandType: CommandType.StoredProcedure);
                     }
                     else
                     {
