@@ -117,6 +117,8 @@ namespace NordaVio.Tests
             Assert.Equal("OK", Msg(Ship("SVK-KAYIT", id: (int)id,
                 lines: new[] { Line((int)(long)lines[0][0], 1, 6, 1, 1), Line((int)(long)lines[1][0], 3, 24, 12, 2, 1), Line(0, 2, 3, 360, 3) })));
             Assert.Equal(new[] { "1 1 -6", "1 2 -3" }, Ledger(id).Select(r => string.Join(" ", r)));
+            // The kept line is repriced at its stock's price of type 2 (220), the new one keeps the sent price.
+            Assert.Equal(new[] { 220.0, 360.0 }, f.Rows($"SELECT BIRIMFIYATI FROM TBL_DEPO_FIS_DETAY WHERE BELGEID = {id} ORDER BY KALEMNO").Select(r => (double)r[0]));
         }
 
         [Fact]

@@ -116,7 +116,7 @@ namespace NordaVio.Tests
             int id = (int)m["id"];
             Assert.Equal((3000.0, 21, "2026-03-10T00:00:00", "2026-04-09T00:00:00"),
                 ((double)m["toplamtutar"], (int)m["harekettipid"], ((DateTime)m["belgetarihi"]).ToString("s"), ((DateTime)m["vadeortalamasi"]).ToString("s")));
-            Assert.Equal("ÜçBİN TL SIFIR Kr.", One($"SELECT TOPLAMTUTARYAZI FROM TBL_CEK_MAIN WHERE ID = {id}"));
+            Assert.Equal("ÜÇBİN TL SIFIR Kr.", One($"SELECT TOPLAMTUTARYAZI FROM TBL_CEK_MAIN WHERE ID = {id}"));
             var d = f.Get($"api/CekFis/GetCekFisDetayList?BelgeID={id}")["sonuc"]["cekFisDetaylari"];
             Assert.Equal(new[] { "A1:1000", "A2:2000" }, d.Select(x => $"{x["cekno"]}:{x["tutar"]}"));
             Assert.Equal(3000.0, One("SELECT ALACAK FROM TBL_CARI_HAREKET WHERE CARIID = 1 AND HAREKETTIPID = 21 AND BELGEKODU = 'CK1'"));
