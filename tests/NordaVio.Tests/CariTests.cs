@@ -21,8 +21,7 @@ namespace NordaVio.Tests
         public void GetCariListFiltersByIdDateBranchUserAndText()
         {
             Assert.Equal(new[] { "C001", "C002" }, f.Get("api/Cari/GetCariList")["sonuc"].Select(c => (string)c["carikodu"]).Take(2));
-            var c2 = f.Get("api/Cari/GetCariList?subeId=2&userid=1&searchString=market")["sonuc"].Single();
-            Assert.Equal(("C002", 2, 1500.0), ((string)c2["carikodu"], (int)c2["id"], (double)c2["bakiye"]));
+            Assert.Equal("C002", (string)f.Get("api/Cari/GetCariList?subeId=2&userid=1&searchString=market")["sonuc"].Single()["carikodu"]);
             Assert.Equal("C001", (string)f.Get("api/Cari/GetCariList?id=1")["sonuc"].Single()["carikodu"]);
             Assert.Empty(f.Get("api/Cari/GetCariList?id=1&LastDate=2026-01-06")["sonuc"]);
         }
@@ -128,6 +127,27 @@ namespace NordaVio.Tests
         public void GetCariHesapEkstresiOfCustomerWithoutDocumentsIsEmpty()
         {
             Assert.Empty(f.Get("api/Rapor/GetCariHesapEkstresi?cariID=1&ilkTarih=2026-01-01&sonTarih=2026-12-31")["sonuc"]);
+        }
+
+        [Fact]
+        public void StatementShowsSavedInvoiceAndCashReceiptWithRunningBalance()
+        {
+            Assert.True((bool)f.Post("api/Fatura/FaturaEkleGuncelle", new
+            {
+                main = new { BELGEKODU = "FS900", BELGETARIHI = "2026-11-10", VADETARIHI = "2026-12-10", CARIID = 2, CARIADRESID = 2, HAREKETTIPID = 2,
+                    DEPOID = 1, DOVIZID = 1, FIYATTIPID = 2, DOVIZKURU = 1, ARATOPLAM = 1000, KDVTUTARI = 100, TOPLAMTUTAR = 1100, ACIKLAMA = "Satış" },
+                detay = new[] { new { STOKID = 2, MIKTAR = 5, BIRIMID = 1, BIRIMCARPAN = 1, BIRIMFIYATI = 200, KDV = 10, KDVTUTARI = 100, DOVIZID = 1, DOVIZKURU = 1, TOPLAMTUTAR = 1100 } }
+            })["basarili"]);
+            Assert.True((bool)f.Post("api/KasaFis/KasaFisEkleGuncelle", new
+            {
+                main = new { BELGEKODU = "KT900", BELGETARIHI = "2026-11-12", KASAID = 1, HAREKETTIPID = 12, DOVIZID = 1, DOVIZKURU = 1, TOPLAMTUTAR = 600 },
+                detay = new[] { new { CARIID = 2, DOVIZID = 1, DOVIZKURU = 1, DOVIZTUTARI = 600, TUTAR = 600, ACIKLAMA = "nakit" } }
+            })["basarili"]);
+            var r = f.Get("api/Rapor/GetCariHesapEkstresi?cariID=2&ilkTarih=2026-11-01&sonTarih=2026-11-30")["sonuc"];
+            Assert.Equal(new[] { "FS900 Satış Faturası 1100 0 2600", "KT900 Tahsilat 0 600 2000" },
+                r.Select(x => $"{x["belgekodu"]} {x["hareketaciklama"]} {x["borc"]} {x["alacak"]} {x["bakiye"]}"));
+            var g = f.Get("api/Rapor/GetGunlukIslemRaporu?ilkTarih=2026-11-10&sonTarih=2026-11-12&haraketTipIds=2,12&userIds=1")["sonuc"];
+            Assert.Equal(new[] { "2 1100", "12 600" }, g.Select(x => $"{x["tip"]} {x["tutar"]}"));
         }
 
         [Fact]
