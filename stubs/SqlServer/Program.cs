@@ -222,7 +222,11 @@ public sealed partial class SqlServerStandIn : IDisposable
         {
             var pn = BVar(r);
             r.ReadByte(); // status (output parameters are not answered)
-            ps.Add((pn, Value(r)));
+            var v = Value(r);
+            if (v is double x && !double.IsFinite(x)) // SQL Server refuses a NaN or infinite float
+                throw new InvalidDataException("The incoming tabular data stream (TDS) remote procedure call (RPC) protocol stream is incorrect. " +
+                    $"Parameter {ps.Count + 1} (\"{pn}\"): The supplied value is not a valid instance of data type float.");
+            ps.Add((pn, v));
         }
         var args = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         foreach (var (pn, v) in ps.Skip(name == null ? 2 : 0))

@@ -20,7 +20,7 @@ namespace NordaVio.Tests
             main = new
             {
                 ID = id, BELGEKODU = kod, BELGETARIHI = tarih + "T14:35:00", VADETARIHI = "2026-04-10", TESLIMTARIHI = "2026-03-20",
-                CARIID = 1, CARIADRESID = 1, HAREKETTIPID = tip, DEPOID = depo, DOVIZID = 1, FIYATTIPID = 1, DOVIZKURU = 1,
+                CARIID = 1, CARIADRESID = 1, CARIYETKILIID = 1, HAREKETTIPID = tip, DEPOID = depo, DOVIZID = 1, FIYATTIPID = 1, DOVIZKURU = 1,
                 ARATOPLAM = toplam / 1.1, KDVTUTARI = toplam / 11, TOPLAMTUTAR = toplam, DOVIZTUTARI = toplam, ACIKLAMA = kod,
                 SATISTIPI = "V", ISVADELI = 1, DURUMU = id > 0 ? 1 : 0
             },
@@ -77,7 +77,7 @@ namespace NordaVio.Tests
             Ok(Save("Fatura", Doc("FL1", 2, 990, Two)));
             var rows = f.Get("api/Fatura/GetFaturaList?CariID=1&DepoID=1&HareketTipId=2&IlkTarih=2026-03-10&SonTarih=2026-03-10&BelgeKodu=fl1")["sonuc"]["faturalar"];
             var r = rows.Single();
-            Assert.Equal(new[] { "FL1", "C001", "Yıldız Gıda Ltd.", "Moda Cad. No:5" }, new[] { "belgekodu", "carikodu", "cariadi", "adres" }.Select(k => (string)r[k]));
+            Assert.Equal(new[] { "FL1", "C001", "Yıldız Gıda Ltd.", "Moda Cad. No:5", "Ahmet Yıldız" }, new[] { "belgekodu", "carikodu", "cariadi", "adres", "cariyetkiliadi" }.Select(k => (string)r[k]));
             Assert.Equal(990, (double)r["toplamtutar"]);
             Assert.Empty(f.Get("api/Fatura/GetFaturaList?CariID=2&BelgeKodu=FL1")["sonuc"]["faturalar"]);
             Assert.Empty(f.Get("api/Fatura/GetFaturaList?IlkTarih=2026-03-11&BelgeKodu=FL1")["sonuc"]["faturalar"]);
@@ -141,7 +141,7 @@ namespace NordaVio.Tests
         {
             Ok(Save("Irsaliye", Doc("IL1", 9, 990, Two)));
             var r = f.Get("api/Irsaliye/GetIrsaliyeList?CariID=1&HareketTipId=9&SonTarih=2026-03-10&BelgeKodu=IL1")["sonuc"]["irsaliyeler"].Single();
-            Assert.Equal(new[] { "C001", "Yıldız Gıda Ltd.", "Moda Cad. No:5" }, new[] { "carikodu", "cariadi", "adres" }.Select(k => (string)r[k]));
+            Assert.Equal(new[] { "C001", "Yıldız Gıda Ltd.", "Moda Cad. No:5", "Ahmet Yıldız" }, new[] { "carikodu", "cariadi", "adres", "cariyetkiliadi" }.Select(k => (string)r[k]));
             Assert.Equal("frmIrsaliyeKayitSatisIade", Log("IL1").Single()[0]);
             Assert.Empty(f.Get("api/Irsaliye/GetIrsaliyeList?HareketTipId=8&BelgeKodu=IL1")["sonuc"]["irsaliyeler"]);
         }
@@ -233,6 +233,15 @@ namespace NordaVio.Tests
             Assert.Empty(f.Rows("SELECT 1 FROM TBL_IRSALIYE_MAIN WHERE BELGEKODU = 'IR1'"));
             Assert.Empty(f.Rows("SELECT 1 FROM TBL_STOK_HAREKET WHERE DEPOID = 3"));
             Assert.Empty(Log("IR1"));
+        }
+
+        [Fact]
+        public void LineWithoutExchangeRateIsRefusedByTheDatabase()
+        {
+            var line = new { STOKID = 1, MIKTAR = 1, BIRIMID = 1, BIRIMCARPAN = 1, BIRIMFIYATI = 100, KDV = 10, DOVIZID = 1, TOPLAMTUTAR = 100 };
+            var r = Save("Irsaliye", Doc("IF1", 8, 100, new object[] { line })).Single();
+            Assert.Contains("not a valid instance of data type float", (string)r["mesaj"]);
+            Assert.Empty(f.Rows("SELECT 1 FROM TBL_IRSALIYE_MAIN WHERE BELGEKODU = 'IF1'"));
         }
 
         [Fact]

@@ -140,14 +140,14 @@ namespace NordaVio.Tests
             })["basarili"]);
             Assert.True((bool)f.Post("api/KasaFis/KasaFisEkleGuncelle", new
             {
-                main = new { BELGEKODU = "KT900", BELGETARIHI = "2026-11-12", KASAID = 1, HAREKETTIPID = 12, DOVIZID = 1, DOVIZKURU = 1, TOPLAMTUTAR = 600 },
-                detay = new[] { new { CARIID = 2, DOVIZID = 1, DOVIZKURU = 1, DOVIZTUTARI = 600, TUTAR = 600, ACIKLAMA = "nakit" } }
+                main = new { BELGEKODU = "KT900", BELGETARIHI = "2026-11-12", KASAID = 1, HAREKETTIPID = 12, DOVIZID = 1, DOVIZKURU = 1, TOPLAMTUTAR = 600.07 },
+                detay = new[] { new { CARIID = 2, DOVIZID = 1, DOVIZKURU = 1, DOVIZTUTARI = 600.07, TUTAR = 600.07, ACIKLAMA = "nakit" } }
             })["basarili"]);
             var r = f.Get("api/Rapor/GetCariHesapEkstresi?cariID=2&ilkTarih=2026-11-01&sonTarih=2026-11-30")["sonuc"];
-            Assert.Equal(new[] { "FS900 Satış Faturası 1100 0 2600", "KT900 Tahsilat 0 600 2000" },
+            Assert.Equal(new[] { "FS900 Satış Faturası 1100 0 2600", "KT900 Tahsilat 0 600.07 1999.93" },
                 r.Select(x => $"{x["belgekodu"]} {x["hareketaciklama"]} {x["borc"]} {x["alacak"]} {x["bakiye"]}"));
             var g = f.Get("api/Rapor/GetGunlukIslemRaporu?ilkTarih=2026-11-10&sonTarih=2026-11-12&haraketTipIds=2,12&userIds=1")["sonuc"];
-            Assert.Equal(new[] { "2 1100", "12 600" }, g.Select(x => $"{x["tip"]} {x["tutar"]}"));
+            Assert.Equal(new[] { "2 1100", "12 600.07" }, g.Select(x => $"{x["tip"]} {x["tutar"]}"));
         }
 
         [Fact]

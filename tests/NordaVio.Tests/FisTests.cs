@@ -37,7 +37,7 @@ namespace NordaVio.Tests
             Ok(f.Post("api/KasaFis/KasaFisEkleGuncelle", Kasa("KT1", "2026-03-10", 1, 12, 1250.456, 0, Line(1, 1000), Line(2, 250.46))));
             var m = KasaId("KT1").Single();
             int id = (int)m["id"];
-            Assert.Equal((1250.46, "K01", 12), ((double)m["toplamtutar"], (string)m["kasakodu"], (int)m["harekettipid"]));
+            Assert.Equal((1250.46, 1250.46, "K01", 12), ((double)m["toplamtutar"], (double)m["doviztutari"], (string)m["kasakodu"], (int)m["harekettipid"]));
             Assert.Equal("BİNİKİYÜZELLİ TL KIRKALTI Kr.", One($"SELECT TOPLAMTUTARYAZI FROM TBL_KASA_FIS_MAIN WHERE ID = {id}"));
             var d = f.Get($"api/KasaFis/GetKasaFisDetayList?BelgeID={id}")["sonuc"]["kasaFisDetaylari"];
             Assert.Equal(new[] { 1000, 250.46 }, d.Select(x => (double)x["tutar"]));
@@ -71,7 +71,7 @@ namespace NordaVio.Tests
             Assert.Equal(800.0, One($"SELECT BORC FROM TBL_BANKA_HAREKET WHERE BANKAID = 1 AND BELGEID = {id} AND HAREKETTIPID = 12"));
             Assert.Equal(500.0, One("SELECT ALACAK FROM TBL_CARI_HAREKET WHERE CARIID = 1 AND BELGEKODU = 'BT1'"));
 
-            Ok(f.Post("api/BankaFis/BankaFisEkleGuncelle", Banka("BT1", 2, 1, 12, 900, id, Line(1, 600, (int)d[0]["id"]), Line(2, 300, (int)d[1]["id"]))));
+            Ok(f.Post("api/BankaFis/BankaFisEkleGuncelle", Banka("BT1", 2, (int)m["depoid"], 12, 900, id, Line(1, 600, (int)d[0]["id"]), Line(2, 300, (int)d[1]["id"]))));
             m = f.Get($"api/BankaFis/GetBankaFisList?ID={id}")["sonuc"]["bankaFisleri"].Single();
             Assert.Equal((900.0, "B02"), ((double)m["toplamtutar"], (string)m["bankakodu"]));
             Assert.Equal(600.0, (double)f.Get($"api/BankaFis/GetBankaFisDetayList?BelgeID={id}")["sonuc"]["bankaFisDetaylari"][0]["tutar"]);

@@ -28,6 +28,9 @@ namespace NordaVio.Tests
             var (status, body) = f.Login("admin", "yanlis");
             Assert.Equal(HttpStatusCode.BadRequest, status);
             Assert.Equal((int)Enums.SignInResult.Failed, (int)body);
+            (status, body) = f.Login("admin", null);
+            Assert.Equal(HttpStatusCode.BadRequest, status);
+            Assert.Equal((int)Enums.SignInResult.Failed, (int)body);
             (status, body) = f.Login("pasif", "1234");
             Assert.Equal(HttpStatusCode.BadRequest, status);
             Assert.Equal((int)Enums.SignInResult.NotAllowed, (int)body);

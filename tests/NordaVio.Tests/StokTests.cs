@@ -103,6 +103,8 @@ namespace NordaVio.Tests
                 Mesajlar(f.Post("api/Stok/StokKaydet?barkod=S002&stokAdi=X&kdvId=1&departman=1&birimId=1")));
             Assert.Contains("Bu Barkodlu Ürün Daha Önce Sisteme Tanımlanmış.!",
                 Mesajlar(f.Post("api/Stok/StokKaydet?barkod=8690000000035&stokAdi=X&kdvId=1&departman=1&birimId=1")));
+            Assert.Contains("Bu Stok Kodlu Ürün Daha Önce Sisteme Tanımlanmış.!", Mesajlar(f.Post("api/Stok/StokKaydetMobile",
+                new { BARKOD = "8697000000009", STOKKODU = "S001", STOKADI = "X" })));
             Assert.Empty(f.Rows("SELECT ID FROM TBL_STOK_MAIN WHERE STOKADI = 'X'"));
         }
 
@@ -127,6 +129,8 @@ namespace NordaVio.Tests
             Assert.Equal(3, r["fiyatBilgisi"].Count());
             Assert.Equal(new[] { 100.0, 20.0 }, r["bakiyeBilgisi"].Select(x => (double)x["bakiye"]));
             Assert.Equal(100.0, (double)r["bakiyeBilgisi"][1]["merkezbakiye"]);
+            var b = r["bakiyeBilgisi"][0];
+            Assert.Equal((250.0, 30.0, true), ((double)b["fiyat"], (double)b["asgarilimit"], (bool)b["siparisaktif"]));
             Assert.Equal(2, r["hareketBilgisi"].Count());
             var d = f.Get("api/Stok/UrunInceleme?stokId=1&depoId=2")["sonuc"];
             Assert.Equal("Araç Depo", (string)Assert.Single(d["hareketBilgisi"])["depoadi"]);

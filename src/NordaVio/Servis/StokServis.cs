@@ -676,7 +676,7 @@ namespace NordaVio.Servis
         {
             try
             {
-                IEnumerable<object> uids = await conn.QueryAsync("SELECT TOP 1 ID FROM TBL_STOK_MAIN WITH (NOLOCK) WHERE STOKKODU = @STOKKODU", new { STOKKODU = param.BARKOD });
+                IEnumerable<object> uids = await conn.QueryAsync("SELECT TOP 1 ID FROM TBL_STOK_MAIN WITH (NOLOCK) WHERE STOKKODU = @STOKKODU", new { STOKKODU = param.STOKKODU });
                 if (uids.ToList().Count > 0)
                 {
                     Hata("Bu Stok Kodlu Ürün Daha Önce Sisteme Tanımlanmış.!");
