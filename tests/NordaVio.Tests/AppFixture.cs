@@ -30,6 +30,7 @@ namespace NordaVio.Tests
                 {
                     ["ConnectionStrings:ConnDB"] = $"Data Source=127.0.0.1,{SqlPort};Initial Catalog=ERP;User ID=mobil;Password=mobil;Encrypt=false",
                     ["Ayarlar:YazdirmaYolu"] = Path.Combine(Root, "src/NordaVio/Raporlar") + "/",
+                    ["jwtSecenekleri:Secret"] = "TestlerinImzaAnahtariBaskaBirDeger01",
                 })));
             app.CreateClient().Dispose();
             return app;

@@ -223,6 +223,14 @@ namespace NordaVio.Tests
             var d = f.Delete($"api/Fatura/FaturaSil?Id={Id("FATURA", "FK2")}&formAdi=frmFaturaKayitSatis&belgeKodu=FK2")["bildirimler"];
             Assert.Equal("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ.SİLME İŞLEMİ YAPILAMAZ .!!!", (string)d.Single()["mesaj"]);
             Assert.Single(f.Rows("SELECT 1 FROM TBL_FATURA_MAIN WHERE BELGEKODU = 'FK2'"));
+            // An update may not move a document into the locked period either.
+            foreach (var (belge, tip) in new[] { ("Fatura", 2), ("Irsaliye", 8), ("Siparis", 6) })
+            {
+                Ok(Save(belge, Doc("KU1", tip, 990, Two)));
+                var id = Id(belge.ToUpperInvariant(), "KU1");
+                Assert.Equal("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!", (string)Save(belge, Doc("KU1", tip, 990, Two, id, "2020-06-01")).Single()["mesaj"]);
+                Assert.Equal("2026-03-10", f.Rows($"SELECT date(BELGETARIHI) FROM TBL_{belge.ToUpperInvariant()}_MAIN WHERE ID = {id}")[0][0]);
+            }
         }
 
         [Fact]
@@ -236,12 +244,21 @@ namespace NordaVio.Tests
         }
 
         [Fact]
-        public void LineWithoutExchangeRateIsRefusedByTheDatabase()
+        public void LineCurrencyAmountUsesTheHeaderRateStoredWithIt()
         {
-            var line = new { STOKID = 1, MIKTAR = 1, BIRIMID = 1, BIRIMCARPAN = 1, BIRIMFIYATI = 100, KDV = 10, DOVIZID = 1, TOPLAMTUTAR = 100 };
-            var r = Save("Irsaliye", Doc("IF1", 8, 100, new object[] { line })).Single();
-            Assert.Contains("not a valid instance of data type float", (string)r["mesaj"]);
-            Assert.Empty(f.Rows("SELECT 1 FROM TBL_IRSALIYE_MAIN WHERE BELGEKODU = 'IF1'"));
+            // The header's rate 4 is stored on each line and prices it, whatever the line's own rate (2, or none).
+            var own = JObject.FromObject(L(1, 2, 400));
+            own["DOVIZKURU"] = 2;
+            var none = JObject.FromObject(L(2, 1, 40));
+            none.Remove("DOVIZKURU");
+            foreach (var (belge, tip) in new[] { ("Irsaliye", 8), ("Siparis", 6) })
+            {
+                var doc = JObject.FromObject(Doc("IF1", tip, 444, new object[] { own, none }));
+                doc["main"]["DOVIZKURU"] = 4;
+                Ok(Save(belge, doc));
+                var t = belge.ToUpperInvariant();
+                Assert.Equal(new[] { "4 100", "4 10" }, f.Rows($"SELECT DOVIZKURU, DOVIZTUTARI FROM TBL_{t}_DETAY WHERE BELGEID = {Id(t, "IF1")} ORDER BY ID").Select(r => $"{r[0]} {r[1]}"));
+            }
         }
 
         [Fact]

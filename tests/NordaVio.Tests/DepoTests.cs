@@ -105,6 +105,13 @@ namespace NordaVio.Tests
         {
             Assert.Equal("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!", Msg(SaveCount("SYM-2020", "2020-06-01")));
             Assert.Empty(f.Rows("SELECT ID FROM TBL_SAYIM_MAIN WHERE BELGEKODU = 'SYM-2020'"));
+            // An update may not move a document into the locked period either.
+            SaveCount("SYM-2026");
+            Assert.Equal("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!", Msg(SaveCount("SYM-2026", "2020-06-01", (int)Id("TBL_SAYIM_MAIN", "SYM-2026"))));
+            Ship("SVK-2026");
+            Assert.Equal("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!", Msg(Ship("SVK-2026", "2020-06-01", (int)Id("TBL_DEPO_FIS_MAIN", "SVK-2026"))));
+            Assert.Equal("2026-07-01 2026-07-02", string.Join(" ", f.Rows("SELECT date(BELGETARIHI) FROM TBL_SAYIM_MAIN WHERE BELGEKODU = 'SYM-2026' " +
+                "UNION ALL SELECT date(BELGETARIHI) FROM TBL_DEPO_FIS_MAIN WHERE BELGEKODU = 'SVK-2026'").Select(r => r[0])));
         }
 
         [Fact]

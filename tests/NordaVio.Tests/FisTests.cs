@@ -183,6 +183,21 @@ namespace NordaVio.Tests
             var r = f.Post("api/KasaFis/KasaFisEkleGuncelle", Kasa("KL1", "2020-06-01", 1, 11, 10, 0, Line(1, 4), Line(2, 6)));
             Assert.Contains("EVRAK KİLİDİ", Msg(r, 2));
             Assert.Equal(0, Count("FROM TBL_KASA_FIS_MAIN WHERE BELGEKODU = 'KL1'") + Count("FROM TBL_CARI_HAREKET WHERE BELGEKODU = 'KL1'"));
+
+            // An update may not move a slip into the locked period either: it keeps its date.
+            void Update(string save, string table, object doc)
+            {
+                Ok(f.Post(save, doc));
+                var moved = JObject.FromObject(doc);
+                moved["main"]["ID"] = JToken.FromObject(One($"SELECT ID FROM {table} WHERE BELGEKODU = '{moved["main"]["BELGEKODU"]}'"));
+                moved["main"]["BELGETARIHI"] = "2020-06-01";
+                Assert.Contains("EVRAK KİLİDİ", Msg(f.Post(save, moved), 2));
+                Assert.Equal("2026-03-10", One($"SELECT date(BELGETARIHI) FROM {table} WHERE BELGEKODU = '{moved["main"]["BELGEKODU"]}'"));
+            }
+            Update("api/KrediKartFis/KrediKartFisEkleGuncelle", "TBL_BANKA_KREDI_KART_TAHSILAT_FIS_MAIN", Kart("KL2", 1, 10, 0, KartLine(1, 10)));
+            Update("api/CekFis/CekFisEkleGuncelle", "TBL_CEK_MAIN", Cek("KL3", 10, 0, CekLine("L3", 10)));
+            Update("api/MasrafFis/MasrafEkleGuncelle", "TBL_MASRAF_MAIN", new { main = new { ID = 0, ODEMETIPI = "K", ODEMEID = 1, BELGEKODU = "KL4",
+                BELGETARIHI = "2026-03-10", VADETARIHI = "2026-03-20", MASRAFMERKEZIID = 2, CARIID = 2, TOPLAMTUTAR = 10, TEVKIFATKODU = "" }, detay = new object[0] });
         }
 
         [Fact]

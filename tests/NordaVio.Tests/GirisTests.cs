@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Text;
 using Xunit;
 
 namespace NordaVio.Tests
@@ -37,10 +39,18 @@ namespace NordaVio.Tests
         }
 
         [Fact]
-        public void NoTokenIsUnauthorized()
+        public void NoTokenOrOneSignedWithAnotherKeyIsUnauthorized()
         {
             var r = f.Factory.CreateClient().GetAsync("api/Genel/GetBankaList").Result;
             Assert.Equal(HttpStatusCode.Unauthorized, r.StatusCode);
+            // Signed with the appsettings.json key, not the one the app is configured with.
+            string B64(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            var unsigned = B64(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}")) + "." +
+                B64(Encoding.UTF8.GetBytes($"{{\"sub\":\"1\",\"ID\":\"1\",\"exp\":{DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds()}}}"));
+            var key = Encoding.ASCII.GetBytes("MobilSatisJwtImzaAnahtari2026xQ7");
+            var client = f.Factory.CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", unsigned + "." + B64(HMACSHA256.HashData(key, Encoding.ASCII.GetBytes(unsigned))));
+            Assert.Equal(HttpStatusCode.Unauthorized, client.GetAsync("api/Genel/GetBankaList").Result.StatusCode);
         }
     }
 }

@@ -141,6 +141,9 @@ namespace NordaVio.Tests
         {
             var r = f.Get("api/Stok/UrunETicaretResimleri?stokId=1")["sonuc"];
             Assert.Equal(new[] { "peynir.jpg", "peynir2.jpg" }, new[] { (string)r["resiM1"], (string)r["resiM2"] });
+            // A stock with no picture record gives nothing, not an error.
+            var none = f.Get("api/Stok/UrunETicaretResimleri?stokId=3");
+            Assert.Equal((true, JTokenType.Null), ((bool)none["basarili"], none["sonuc"].Type));
         }
 
         [Fact]

@@ -93,11 +93,15 @@ namespace NordaVio.Servis
             if (param.main.ID > 0)
             {
                 var cf = await GetCekFisList(param.main.ID, null, null, null, null);
-                // On update, the lock is checked against the saved date rather than the incoming
-                // one. This stops a document being moved out of a locked period.
+                // On update, the lock is checked against the saved date and the incoming one. This
+                // stops a document being moved out of or into a locked period.
                 currentMovementDate = cf.CekFisleri[0].BELGETARIHI;
             }
             var kilit = await U.GenelServis.KilitKontrol(formAdi, currentMovementDate);
+            if (kilit.ID == 0 && param.main.ID > 0)
+            {
+                kilit = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
+            }
             if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");

@@ -136,8 +136,8 @@ namespace NordaVio.Servis
             }
             //tarih ile evrak kilit kontrolu
             var date = param.main.BELGETARIHI;
-            // For an existing document the lock is checked against the stored date, not the date
-            // sent by the client, so moving a locked document to an open date is still refused.
+            // For an existing document the lock is checked against the stored date and the date
+            // sent by the client, so moving a document out of or into a locked period is refused.
             if (param.main.ID > 0)
             {
                 var f = GetFaturaList(ID: param.main.ID);
@@ -148,6 +148,10 @@ namespace NordaVio.Servis
             // Any lock with ID above zero stops the save before a connection or transaction is
             // opened.
             var kilitResult = await U.GenelServis.KilitKontrol(formAdi, date);
+            if (kilitResult.ID == 0 && param.main.ID > 0)
+            {
+                kilitResult = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
+            }
             if (kilitResult.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");

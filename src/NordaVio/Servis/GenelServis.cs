@@ -193,7 +193,7 @@ namespace NordaVio.Servis
                 param.Add("@ID", id);
             }
             conn.ConnectionString = _config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
-            var data = await conn.QueryAsync<Kasa>("SP_KASA_MAIN_LIST", null, commandType: CommandType.StoredProcedure, commandTimeout: 600);
+            var data = await conn.QueryAsync<Kasa>("SP_KASA_MAIN_LIST", param, commandType: CommandType.StoredProcedure, commandTimeout: 600);
             var result = new Kasalar();
             result.kasalar = data.ToList();
 
@@ -374,7 +374,7 @@ namespace NordaVio.Servis
             }
             var item = data.ToList()[0];
 
-            var report = new FastReport.Report();
+            using var report = new FastReport.Report();
             // The setting is plainly concatenated with the file name, so YazdirmaYolu must end
             // with a path separator.
             var strPath = path + item.DOSYAADI;
@@ -389,7 +389,7 @@ namespace NordaVio.Servis
             }
             // A separate connection on the same connection string keeps the report's DataReaders
             // off the shared Dapper connection.
-            var reportConn = new System.Data.SqlClient.SqlConnection(conn.ConnectionString);
+            using var reportConn = new System.Data.SqlClient.SqlConnection(conn.ConnectionString);
             try
             {
                 reportConn.Open();
@@ -409,7 +409,7 @@ namespace NordaVio.Servis
             // table name at this point.
             report.Prepare();
             var stream = new System.IO.MemoryStream();
-            var pdf = new FastReport.Export.Pdf.PDFExport();
+            using var pdf = new FastReport.Export.Pdf.PDFExport();
             report.Export(pdf, stream);
             reportConn.Close();
             reportConn.Dispose();

@@ -148,14 +148,18 @@ namespace NordaVio.Servis
             {
                 var list = await GetIrsaliyeList(param.main.ID, null,null, null, null, null, null);
                 // When an existing note is edited, the lock is checked against the date already
-                // stored, not the incoming date. This keeps a note in a locked period from being
-                // moved out by changing its date.
+                // stored and the incoming date. This keeps a note from being moved out of or into
+                // a locked period by changing its date.
                 _kilitkontrol_tarih = list.Irsaliyeler[0].BELGETARIHI;
 
             }
 
 
             var _kilitkontrol = await U.GenelServis.KilitKontrol(formAdi, _kilitkontrol_tarih);
+            if (_kilitkontrol.ID == 0 && param.main.ID > 0)
+            {
+                _kilitkontrol = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
+            }
             if (_kilitkontrol.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");
@@ -294,10 +298,9 @@ namespace NordaVio.Servis
 
                         ddata.Add("@DOVIZID", main.DOVIZID);
                         ddata.Add("@DOVIZKURU", main.DOVIZKURU);
-                        // Priced in the currency: quantity times unit price divided by the line's
-                        // own rate, e.g. 10 × (50 / 2.5) = 200. A line with a zero DOVIZKURU
-                        // throws here and the whole note rolls back.
-                        ddata.Add("@DOVIZTUTARI", (d.MIKTAR * (d.BIRIMFIYATI / d.DOVIZKURU)));
+                        // Priced in the currency: quantity times unit price divided by the rate
+                        // stored for the line (the header's), e.g. 10 × (50 / 2.5) = 200.
+                        ddata.Add("@DOVIZTUTARI", (d.MIKTAR * (d.BIRIMFIYATI / main.DOVIZKURU)));
                         ddata.Add("@KDVTUTARI", d.KDVTUTARI);
                         ddata.Add("@HARICIINDIRIMTUTARI", 0);
                         ddata.Add("@INDIRIMTUTARI", d.INDIRIMTUTARI);

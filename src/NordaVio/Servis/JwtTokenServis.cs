@@ -9,8 +9,8 @@ using System.Text;
 namespace NordaVio.Servis
 {
     /// <summary>
-    /// Issues the signed login tokens. The signing key and lifetime are fixed here; the injected
-    /// options are stored but not read by this method.
+    /// Issues the signed login tokens. The signing key is the injected options' Secret; the
+    /// lifetime is fixed here.
     /// </summary>
     public class JwtTokenServis : IServis
     {
@@ -29,7 +29,7 @@ namespace NordaVio.Servis
         public string Olustur(Kullanici kullanici)
         {
             var tokenHandler = new JwtSecurityTokenHandler();
-            var key = Encoding.ASCII.GetBytes("MobilSatisJwtImzaAnahtari2026xQ7");
+            var key = Encoding.ASCII.GetBytes(_jwtSecenekleri.Secret);
             var tokenDescriptor = new SecurityTokenDescriptor
             {
                 Subject = new ClaimsIdentity(new Claim[]

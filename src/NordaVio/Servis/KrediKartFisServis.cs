@@ -109,14 +109,16 @@ namespace NordaVio.Servis
             int ID = 0;
             string formAdi = "frmKrediKartTahsilatFisKayit";
             DateTime t = param.main.BELGETARIHI;
-            // For an existing slip the lock is checked against its stored date rather than the
-            // submitted one, so changing the date does not move it out of a locked period.
+            // For an existing slip the lock is checked against its stored date and the submitted
+            // one, so changing the date moves it neither out of nor into a locked period.
             if (param.main.ID > 0)
             {
                 var rm = await GetKrediKartFisList(param.main.ID, null, null, null, null);
                 t = rm.krediKartFisleri[0].BELGETARIHI;
             }
             var k = await U.GenelServis.KilitKontrol(formAdi, t);
+            if (k.ID == 0 && param.main.ID > 0)
+                k = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
 
             if (k.ID > 0)
             {

@@ -152,8 +152,8 @@ namespace NordaVio.Servis
             int BelgeID = 0;
             var BelgeTarihi = param.main.BELGETARIHI;
 
-            // For an existing voucher the lock check uses the stored date, not the one sent in, so
-            // a voucher in a locked period can't be edited by sending a new date.
+            // For an existing voucher the lock is checked on the stored date and on the one sent in,
+            // so a voucher can be moved neither out of nor into a locked period.
             if (param.main.ID > 0)
             {
                 var belge = await GetMasrafList(null, param.main.ID, null);
@@ -161,6 +161,10 @@ namespace NordaVio.Servis
             }
 
             var K = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili", BelgeTarihi);
+            if (K.ID == 0 && param.main.ID > 0)
+            {
+                K = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili", param.main.BELGETARIHI);
+            }
 
             if (K.ID > 0)
             {

@@ -117,8 +117,8 @@ namespace NordaVio.Servis
             int belgeId = 0;
             string formAdi = "frmSayimKayit";
             var belgeTarihi = param.main.BELGETARIHI;
-            // For an update the lock is checked against the date already saved, so moving the date
-            // out of a locked period cannot bypass the lock.
+            // For an update the lock is checked against the date already saved and the new one, so
+            // moving the date out of or into a locked period cannot bypass the lock.
             if (param.main.ID > 0)
             {
                 belgeId = param.main.ID;
@@ -126,6 +126,10 @@ namespace NordaVio.Servis
                 belgeTarihi = exist.main.BELGETARIHI;
             }
             Kilit kilit = await U.GenelServis.KilitKontrol(formAdi, belgeTarihi);
+            if (kilit.ID == 0 && param.main.ID > 0)
+            {
+                kilit = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
+            }
             if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");

@@ -142,7 +142,7 @@ namespace NordaVio.Servis
             string formAdi = "frmDepoFisKayitTransfer";
             DateTime belgeTarihi = param.sevkiyat.BELGETARIHI;
 
-            // For an existing document, the lock check uses the stored date, not the one sent by
+            // For an existing document, the lock check uses the stored date and the one sent by
             // the client.
             if (param.sevkiyat.ID > 0)
             {
@@ -157,6 +157,10 @@ namespace NordaVio.Servis
             }
 
             var kilit = await U.GenelServis.KilitKontrol(formAdi, belgeTarihi);
+            if (kilit.ID == 0 && param.sevkiyat.ID > 0)
+            {
+                kilit = await U.GenelServis.KilitKontrol(formAdi, param.sevkiyat.BELGETARIHI);
+            }
             if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");

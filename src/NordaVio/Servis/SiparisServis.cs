@@ -119,8 +119,8 @@ namespace NordaVio.Servis
                 formAdi = "frmSiparisKayitAlis";
             }
             DateTime faturaTarihi = param.main.BELGETARIHI;
-            // For an existing order the lock is checked against the stored date, not the date sent
-            // in, so changing the date cannot move a locked document into an open period.
+            // For an existing order the lock is checked against the stored date and the date sent
+            // in, so changing the date cannot move a document out of or into a locked period.
             if (param.main.ID > 0)
             {
                 var siparis = await GetSiparisList(param.main.ID, null, null, null, null, null, null);
@@ -128,6 +128,10 @@ namespace NordaVio.Servis
             }
 
             Kilit kilit = await U.GenelServis.KilitKontrol(formAdi, faturaTarihi);
+            if (kilit.ID == 0 && param.main.ID > 0)
+            {
+                kilit = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
+            }
             if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");
@@ -246,10 +250,9 @@ namespace NordaVio.Servis
                         qv.Add("@KALEMNO", iSira);
                         qv.Add("@DOVIZID", main.DOVIZID);
                         qv.Add("@DOVIZKURU", main.DOVIZKURU);
-                        // Foreign-currency amount of the line, in the line's own rate: quantity 3,
-                        // unit price 120 and rate 40 give 3 * (120 / 40) = 9. A zero rate makes
-                        // this divide by zero.
-                        qv.Add("@DOVIZTUTARI", detay.MIKTAR * (detay.BIRIMFIYATI / detay.DOVIZKURU));
+                        // Foreign-currency amount of the line, in the rate stored for it (the
+                        // header's): quantity 3, unit price 120 and rate 40 give 3 * (120 / 40) = 9.
+                        qv.Add("@DOVIZTUTARI", detay.MIKTAR * (detay.BIRIMFIYATI / main.DOVIZKURU));
                         qv.Add("@KDVTUTARI", detay.KDVTUTARI);
                         qv.Add("@HARICIINDIRIMTUTARI", 0);
                         qv.Add("@INDIRIMTUTARI", detay.INDIRIMTUTARI);

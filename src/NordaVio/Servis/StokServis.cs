@@ -417,6 +417,11 @@ namespace NordaVio.Servis
                 }
                 catch (Exception e)
                 {
+                    transaction.Rollback();
+                    if (conn.State == ConnectionState.Open)
+                    {
+                        conn.Close();
+                    }
                     Hata(e.Message);
                 }
             }
@@ -450,7 +455,7 @@ namespace NordaVio.Servis
 
         public byte[] resizeImage(string fileName, int newWidth, int newHeight)
         {
-            Image image = Image.FromFile(fileName);
+            using Image image = Image.FromFile(fileName);
             using (MemoryStream stream = new MemoryStream())
             {
                 image.Save(stream, ImageFormat.Jpeg);
@@ -541,7 +546,7 @@ namespace NordaVio.Servis
 
             
 
-            StokETicaretImages retVal = results.First();
+            StokETicaretImages retVal = results.FirstOrDefault();
 
             return retVal;
         }
@@ -758,6 +763,11 @@ namespace NordaVio.Servis
                 }
                 catch (Exception e)
                 {
+                    transaction.Rollback();
+                    if (conn.State == ConnectionState.Open)
+                    {
+                        conn.Close();
+                    }
                     Hata(e.Message);
                 }
             }

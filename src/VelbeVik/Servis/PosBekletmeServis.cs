@@ -80,9 +80,15 @@ namespace VelbeVik.Servis
 
             DynamicParameters p;
             int mainId = 0;
+            IDbTransaction transaction = null;
 
             try
             {
+                if (conn.State != ConnectionState.Open)
+                {
+                    conn.Open();
+                }
+                transaction = conn.BeginTransaction();
                 p = new DynamicParameters();
 
                 // With no ID the parameter is left out, so the procedure falls back to its default
@@ -114,14 +120,14 @@ namespace VelbeVik.Servis
                 p.Add("@ALIAS", main.ALIAS);
                 p.Add("@RETURNID", dbType: DbType.Int32, direction: ParameterDirection.ReturnValue);
 
-                conn.Execute("SP_POS_BEKLETME_MAIN_INSERT_UPDATE", p, commandType: CommandType.StoredProcedure);
+                conn.Execute("SP_POS_BEKLETME_MAIN_INSERT_UPDATE", p, transaction, commandType: CommandType.StoredProcedure);
 
                 // The procedure's return value is read as the saved header's ID; it is only
                 // available after Execute has completed.
                 mainId = p.Get<int>("@RETURNID");
 
-                // Each line item runs as its own call with no enclosing transaction, so a failure
-                // partway leaves the header and the earlier lines already stored.
+                // The header and each line item run in one transaction, so a failure partway
+                // stores none of them.
                 foreach (var item in detay)
                 {
                     p = new DynamicParameters();
@@ -149,8 +155,10 @@ namespace VelbeVik.Servis
                     p.Add("@ACIKLAMA", item.ACIKLAMA);
                     p.Add("@BARKODTYPE", item.BARKODTYPE);
 
-                    var result = conn.ExecuteScalar<int>("SP_POS_BEKLETME_DETAY_INSERT", p, commandType: CommandType.StoredProcedure);
+                    var result = conn.ExecuteScalar<int>("SP_POS_BEKLETME_DETAY_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
                 }
+
+                transaction.Commit();
 
                 if (conn.State == ConnectionState.Open)
                 {
@@ -161,6 +169,7 @@ namespace VelbeVik.Servis
             }
             catch (Exception ex)
             {
+                transaction?.Rollback();
                 // The connection is closed on both success and failure so it does not stay open
                 // after an error.
                 if (conn.State == ConnectionState.Open)
