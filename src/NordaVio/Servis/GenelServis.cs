@@ -387,9 +387,9 @@ namespace NordaVio.Servis
                 return new NotFoundResult();
 
             }
-            // A separate connection on the same connection string keeps the report's DataReaders
-            // off the shared Dapper connection.
-            using var reportConn = new System.Data.SqlClient.SqlConnection(conn.ConnectionString);
+            // A separate connection on the same setting keeps the report's DataReaders off the
+            // shared Dapper connection; the setting, since an opened connection's string has no password.
+            using var reportConn = new System.Data.SqlClient.SqlConnection(_config.GetConnectionString("ConnDB"));
             try
             {
                 reportConn.Open();
