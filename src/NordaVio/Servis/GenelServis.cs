@@ -387,8 +387,9 @@ namespace NordaVio.Servis
                 return new NotFoundResult();
 
             }
-            // A separate connection on the same setting keeps the report's DataReaders off the
-            // shared Dapper connection; the setting, since an opened connection's string has no password.
+            // A separate connection from the ConnDB setting keeps the report's DataReaders off the
+            // shared Dapper connection. The setting is read again because an opened connection's
+            // ConnectionString no longer carries the password.
             using var reportConn = new System.Data.SqlClient.SqlConnection(_config.GetConnectionString("ConnDB"));
             try
             {
