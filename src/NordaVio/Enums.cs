@@ -6,7 +6,7 @@ namespace NordaVio
     public class Enums
     {
         /// <summary>
-        /// Record navigation directions; the numbers are their stored values.
+        /// Record navigation directions; the numbers are the values clients send.
         /// </summary>
         public enum NavigationType
         {

@@ -30,8 +30,8 @@ namespace NordaVio
         // Bu metot, çalışma zamanı tarafından çağırılıyor. Servisleri bu metodun içine ekleyebilirsiniz.
         public void ConfigureServices(IServiceCollection services)
         {
-            // Transient, so every resolve opens a new SqlConnection from the ConnDB string.
-            services.AddTransient<IDbConnection>((db) => new SqlConnection(Configuration.GetConnectionString("ConnDB")));
+            // Transient, so every resolve creates a new SqlConnection from the ConnDB string.
+            services.AddTransient<IDbConnection>((provider) => new SqlConnection(Configuration.GetConnectionString("ConnDB")));
             services.AddMvc(o => o.EnableEndpointRouting = false).SetCompatibilityVersion(CompatibilityVersion.Version_2_2).AddNewtonsoftJson();
             services.AddHttpContextAccessor();
             services.AddSwaggerGen(c => {
@@ -106,17 +106,17 @@ namespace NordaVio
         /// </summary>
         private void MelsaniaServisleriniEkle(IServiceCollection services)
         {
-            var services_Temps = AppDomain.CurrentDomain.GetAssemblies().SelectMany(s => s.GetTypes())
+            var servisTipleri = AppDomain.CurrentDomain.GetAssemblies().SelectMany(s => s.GetTypes())
                                     .Where(p => typeof(IServis).IsAssignableFrom(p) && !p.IsInterface && !p.IsAbstract);
 
-            foreach (Type type in services_Temps)
+            foreach (Type type in servisTipleri)
             {
                 // Picks the first interface derived from IServis, other than IServis itself.
                 Type baseInterface = type.GetInterfaces().FirstOrDefault(i => typeof(IServis) != i
                     && typeof(IServis).IsAssignableFrom(i));
                 // The interface is used only when a single type implements it; otherwise the class
                 // registers under its own type.
-                if (baseInterface != null && services_Temps.Count(m => baseInterface.IsAssignableFrom(m)) == 1)
+                if (baseInterface != null && servisTipleri.Count(m => baseInterface.IsAssignableFrom(m)) == 1)
                 {
                     services.AddScoped(baseInterface, type);
                 }

@@ -34,20 +34,20 @@ namespace NordaVio.Controllers
         [HttpGet("GetDepoList")]
         public async Task<IslemSonucu<Depolar>> GetDepoList(int userID, bool? isRapor)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.GetDepoList(userID, isRapor)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.GetDepoList(userID, isRapor));
         }
 
 
         [HttpGet("GetBankaList")]
         public async Task<IslemSonucu<Bankalar>> GetBankaList()
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.GetBankaList()); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.GetBankaList());
         }
 
         [HttpGet("GetFiyatTipList")]
         public async Task<IslemSonucu<FiyatTipleri>> GetFiyatTipList(int subeId)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.GetFiyatTipList(subeId)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.GetFiyatTipList(subeId));
         }
 
         [HttpGet("Navigation")]
@@ -56,13 +56,13 @@ namespace NordaVio.Controllers
             string whereCondition,
             int currentId)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.Navigation(navigationType, tableName, whereCondition, currentId)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.Navigation(navigationType, tableName, whereCondition, currentId));
         }
 
         [HttpGet("GetPrintList")]
         public async Task<IslemSonucu<PrintListResult>> GetPrintList(string formAdi)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.GetPrintList(formAdi)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.GetPrintList(formAdi));
         }
 
         [HttpPost("Print")]
@@ -72,7 +72,7 @@ namespace NordaVio.Controllers
             string procedures,
             string dosyaAdi)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.Print(depoId, belgeId, procedures, dosyaAdi)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.Print(depoId, belgeId, procedures, dosyaAdi));
         }
 
         [HttpGet("LisansKontrol")]
@@ -167,50 +167,49 @@ namespace NordaVio.Controllers
         [HttpGet("GetPrintPdf")]
         public async Task<IActionResult> GetPrintPdf(int belgeId, int tip)
         {
-            var list = await _u.GenelServis.GetPrintPdf(belgeId, tip);
-            return list;
+            return await _u.GenelServis.GetPrintPdf(belgeId, tip);
         }
 
         [HttpGet("YetkiKontrol")]
         public async Task<IslemSonucu<Yetki>> YetkiKontrol(string formAdi)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.YetkiKontrol(formAdi)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.YetkiKontrol(formAdi));
         }
 
         [HttpGet("DovizKuru")]
         public async Task<IslemSonucu<List<Doviz>>> DovizKuru()
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.DovizKuru()); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.DovizKuru());
         }
 
         [HttpGet("LogKayitlari")]
         public async Task<IslemSonucu<List<Log>>> LogKayitlari(int formId, DateTime ilkTarih)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.LogKayitlari(formId, ilkTarih)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.LogKayitlari(formId, ilkTarih));
         }
 
         [HttpGet("SettingsList")]
         public async Task<IslemSonucu<List<Settings>>> SettingsList(int recordcount, int id, string name)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.SettingsList(recordcount, id, name)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.SettingsList(recordcount, id, name));
         }
 
         [HttpGet("MasrafMerkeziList")]
         public async Task<IslemSonucu<List<MasrafMerkezi>>> MasrafMerkeziList(int recordcount, int id, int subeid, string subekodu)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.MasrafMerkeziList(recordcount, id, subeid, subekodu)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.MasrafMerkeziList(recordcount, id, subeid, subekodu));
         }
 
         [HttpGet("FaturaOzelKodList")]
         public async Task<IslemSonucu<List<OzelKodFatura>>> FaturaOzelKodList(int recordcount, int id, string ozelkod)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.FaturaOzelKodList(recordcount, id, ozelkod)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.FaturaOzelKodList(recordcount, id, ozelkod));
         }
 
         [HttpGet("KilitKontrol")]
         public async Task<IslemSonucu<Kilit>> KilitKontrol(string formAdi, DateTime belgeTarihi)
         {
-            var islemSonucu = await IslemYap(() => _u.GenelServis.KilitKontrol(formAdi, belgeTarihi)); return islemSonucu;
+            return await IslemYap(() => _u.GenelServis.KilitKontrol(formAdi, belgeTarihi));
         }
 
         [AllowAnonymous]

@@ -27,25 +27,25 @@ namespace NordaVio.Controllers
             int? CariID,
             string BelgeKodu)
         {
-            var islemSonucu = await IslemYap(() => _u.IrsaliyeServis.GetIrsaliyeList(ID, IlkTarih, SonTarih, DepoID, HareketTipId, CariID, BelgeKodu)); return islemSonucu;
+            return await IslemYap(() => _u.IrsaliyeServis.GetIrsaliyeList(ID, IlkTarih, SonTarih, DepoID, HareketTipId, CariID, BelgeKodu));
         }
 
         [HttpGet("GetIrsaliyeDetayList")]
         public async Task<IslemSonucu<IrsaliyeDetayResult>> GetIrsaliyeDetayList(int BelgeID)
         {
-            var islemSonucu = await IslemYap(() => _u.IrsaliyeServis.GetIrsaliyeDetayList(BelgeID)); return islemSonucu;
+            return await IslemYap(() => _u.IrsaliyeServis.GetIrsaliyeDetayList(BelgeID));
         }
 
         [HttpDelete("IrsaliyeSil")]
         public async Task<IslemSonucu> IrsaliyeSil(int Id, string formAdi, string belgeKodu)
         {
-            var islemSonucu = await IslemYap(() => _u.IrsaliyeServis.IrsaliyeSil(Id, formAdi, belgeKodu)); return islemSonucu;
+            return await IslemYap(() => _u.IrsaliyeServis.IrsaliyeSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost("IrsaliyeEkleGuncelle")]
         public async Task<IslemSonucu> IrsaliyeEkleGuncelle(IrsaliyeKayitRequest param)
         {
-            var islemSonucu = await IslemYap(() => _u.IrsaliyeServis.IrsaliyeEkleGuncelle(param)); return islemSonucu;
+            return await IslemYap(() => _u.IrsaliyeServis.IrsaliyeEkleGuncelle(param));
         }
     }
 }

@@ -25,25 +25,25 @@ namespace NordaVio.Controllers
             int? HareketTipId,
             string BelgeKodu)
         {
-            var islemSonucu = await IslemYap(() => _u.KasaFisServis.GetKasaFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu)); return islemSonucu;
+            return await IslemYap(() => _u.KasaFisServis.GetKasaFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu));
         }
 
         [HttpGet("GetKasaFisDetayList")]
         public async Task<IslemSonucu<KasaFisDetayResult>> GetKasaFisDetayList(int BelgeID)
         {
-            var islemSonucu = await IslemYap(() => _u.KasaFisServis.GetKasaFisDetayList(BelgeID)); return islemSonucu;
+            return await IslemYap(() => _u.KasaFisServis.GetKasaFisDetayList(BelgeID));
         }
 
         [HttpDelete("KasaFisSil")]
         public async Task<IslemSonucu> KasaFisSil(int Id, string formAdi, string belgeKodu)
         {
-            var islemSonucu = await IslemYap(() => _u.KasaFisServis.KasaFisSil(Id, formAdi, belgeKodu)); return islemSonucu;
+            return await IslemYap(() => _u.KasaFisServis.KasaFisSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost("KasaFisEkleGuncelle")]
         public async Task<IslemSonucu> KasaFisEkleGuncelle(KasaFisKayitRequest param)
         {
-            var islemSonucu = await IslemYap(() => _u.KasaFisServis.KasaFisEkleGuncelle(param)); return islemSonucu;
+            return await IslemYap(() => _u.KasaFisServis.KasaFisEkleGuncelle(param));
         }
     }
 }

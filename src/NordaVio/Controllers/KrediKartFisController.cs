@@ -25,25 +25,25 @@ namespace NordaVio.Controllers
             int? HareketTipId,
             string BelgeKodu)
         {
-            var islemSonucu = await IslemYap(() => _u.KrediKartFisServis.GetKrediKartFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu)); return islemSonucu;
+            return await IslemYap(() => _u.KrediKartFisServis.GetKrediKartFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu));
         }
 
         [HttpGet("GetKrediKartFisDetayList")]
         public async Task<IslemSonucu<KrediKartFisDetayResult>> GetKrediKartFisDetayList(int BelgeID)
         {
-            var islemSonucu = await IslemYap(() => _u.KrediKartFisServis.GetKrediKartFisDetayList(BelgeID)); return islemSonucu;
+            return await IslemYap(() => _u.KrediKartFisServis.GetKrediKartFisDetayList(BelgeID));
         }
 
         [HttpDelete("KrediKartFisSil")]
         public async Task<IslemSonucu> KrediKartFisSil(int Id, string formAdi, string belgeKodu)
         {
-            var islemSonucu = await IslemYap(() => _u.KrediKartFisServis.KrediKartFisSil(Id, formAdi, belgeKodu)); return islemSonucu;
+            return await IslemYap(() => _u.KrediKartFisServis.KrediKartFisSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost("KrediKartFisEkleGuncelle")]
         public async Task<IslemSonucu> KrediKartFisEkleGuncelle(KrediKartFisKayitRequest param)
         {
-            var islemSonucu = await IslemYap(() => _u.KrediKartFisServis.KrediKartFisEkleGuncelle(param)); return islemSonucu;
+            return await IslemYap(() => _u.KrediKartFisServis.KrediKartFisEkleGuncelle(param));
         }
     }
 }

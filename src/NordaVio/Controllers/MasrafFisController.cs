@@ -29,16 +29,14 @@ namespace NordaVio.Controllers
         {
             // All nullable filters pass through unchanged, so a null value is handed to the
             // service as null rather than defaulted here.
-            var cevap = await IslemYap(() => _u.MasrafFisServis.GetMasrafList(RECORDCOUNT, ID, HAREKETTIPID));
-            return cevap;
+            return await IslemYap(() => _u.MasrafFisServis.GetMasrafList(RECORDCOUNT, ID, HAREKETTIPID));
         }
 
         [HttpGet]
         [Route("GetMasrafTipList")]
         public async Task<IslemSonucu<MasrafTipResult>> GetMasrafTipList(int? RECORDCOUNT, int? ID, string MASRAFADI,  string GRUPADI)
         {
-            var cevap = await IslemYap(() => _u.MasrafFisServis.GetMasrafTipList(RECORDCOUNT, ID, MASRAFADI, GRUPADI));
-            return cevap;
+            return await IslemYap(() => _u.MasrafFisServis.GetMasrafTipList(RECORDCOUNT, ID, MASRAFADI, GRUPADI));
         }
 
         [HttpGet]
@@ -47,28 +45,25 @@ namespace NordaVio.Controllers
         {
             // Unlike the list calls above, this service call is awaited inside the lambda, so
             // IslemYap receives an async delegate.
-            var cevap = await IslemYap(async () => await _u.MasrafFisServis.GetMasrafOdemeKoduList(ODEMETIPI, RECORDCOUNT, ID));
-            return cevap;
+            return await IslemYap(async () => await _u.MasrafFisServis.GetMasrafOdemeKoduList(ODEMETIPI, RECORDCOUNT, ID));
         }
         
         [HttpGet]
         [Route("GetMasrafDetayList")]
         public async Task<IslemSonucu<MasrafDetayResult>> GetMasrafDetayList(int BelgeID)
         {
-            var cevap = await IslemYap(async () => await _u.MasrafFisServis.GetMasrafDetayList(BelgeID));
-            return cevap;
+            return await IslemYap(async () => await _u.MasrafFisServis.GetMasrafDetayList(BelgeID));
         }
 
         /// <summary>
-        /// Deletion takes only the id; the other delete endpoints in this API also take a form name
+        /// Deletion takes only the id; most other delete endpoints in this API also take a form name
         /// and document code.
         /// </summary>
         [HttpDelete]
         [Route("MasrafFisSil")]
         public async Task<IslemSonucu> MasrafFisSil(int Id)
         {
-            var cevap = await IslemYap(() => _u.MasrafFisServis.MasrafSil(Id));
-            return cevap;
+            return await IslemYap(() => _u.MasrafFisServis.MasrafSil(Id));
         }
 
         /// <summary>
@@ -79,8 +74,7 @@ namespace NordaVio.Controllers
         [Route("MasrafEkleGuncelle")]
         public async Task<IslemSonucu> MasrafEkleGuncelle(MasrafKayitRequest param)
         {
-            var cevap = await IslemYap(() => _u.MasrafFisServis.MasrafEkleGuncelle(param));
-            return cevap;
+            return await IslemYap(() => _u.MasrafFisServis.MasrafEkleGuncelle(param));
         }
     }
 }

@@ -24,15 +24,13 @@ namespace NordaVio.Controllers
         {
             // IslemYap runs the service call and wraps its outcome in IslemSonucu, so callers read
             // success or failure from the envelope rather than from the HTTP status.
-            IslemSonucu<BankaFisResult> i = await this.IslemYap<BankaFisResult>(() => _u.BankaFisServis.GetBankaFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu));
-            return i;
+            return await IslemYap(() => _u.BankaFisServis.GetBankaFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu));
         }
 
         [HttpGet("GetBankaFisDetayList")]
         public async Task<IslemSonucu<BankaFisDetayResult>> GetBankaFisDetayList(int BelgeID)
         {
-            IslemSonucu<BankaFisDetayResult> i = await this.IslemYap<BankaFisDetayResult>(() => _u.BankaFisServis.GetBankaFisDetayList(BelgeID));
-            return i;
+            return await IslemYap(() => _u.BankaFisServis.GetBankaFisDetayList(BelgeID));
         }
 
         /// <summary>
@@ -42,17 +40,13 @@ namespace NordaVio.Controllers
         [HttpDelete("BankaFisSil")]
         public async Task<IslemSonucu> BankaFisSil(int Id, string formAdi, string belgeKodu)
         {
-            // The non-generic IslemYap overload takes a Func<Task>; the explicit cast picks it
-            // over the generic one, which expects a result value.
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.BankaFisServis.BankaFisSil(Id, formAdi, belgeKodu)));
-            return i;
+            return await IslemYap(() => _u.BankaFisServis.BankaFisSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost("BankaFisEkleGuncelle")]
         public async Task<IslemSonucu> BankaFisEkleGuncelle(BankaFisKayitRequest param)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.BankaFisServis.BankaFisEkleGuncelle(param)));
-            return i;
+            return await IslemYap(() => _u.BankaFisServis.BankaFisEkleGuncelle(param));
         }
     }
 
@@ -72,29 +66,25 @@ namespace NordaVio.Controllers
         [HttpGet("GetCariList")]
         public async Task<IslemSonucu<List<Cari>>> GetCariList(int id, DateTime LastDate, int subeId, int userid, string searchString = "")
         {
-            IslemSonucu<List<Cari>> i = await this.IslemYap<List<Cari>>(() => _u.CariServis.GetCariList(id, LastDate, subeId, userid, searchString));
-            return i;
+            return await IslemYap(() => _u.CariServis.GetCariList(id, LastDate, subeId, userid, searchString));
         }
 
         [HttpGet("GetCariYetkiliList")]
         public async Task<IslemSonucu<List<CariYetkili>>> GetCariYetkiliList(int id, int cariId, DateTime LastDate, string adiSoyadi = "")
         {
-            IslemSonucu<List<CariYetkili>> i = await this.IslemYap<List<CariYetkili>>(() => _u.CariServis.GetCariYetkiliList(id, cariId, LastDate, adiSoyadi));
-            return i;
+            return await IslemYap(() => _u.CariServis.GetCariYetkiliList(id, cariId, LastDate, adiSoyadi));
         }
 
         [HttpPost("CariYetkiliInsertUpdate")]
         public async Task<IslemSonucu> CariYetkiliInsertUpdate(CariYetkili param)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.CariServis.CariYetkiliInsertUpdate(param)));
-            return i;
+            return await IslemYap(() => _u.CariServis.CariYetkiliInsertUpdate(param));
         }
 
         [HttpGet("GetCariAdresList")]
         public async Task<IslemSonucu<CariAdresResult>> GetCariAdresList(int cariId, DateTime LastDate, int subeId)
         {
-            IslemSonucu<CariAdresResult> i = await this.IslemYap<CariAdresResult>(() => _u.CariServis.GetCariAdresList(cariId, LastDate, subeId));
-            return i;
+            return await IslemYap(() => _u.CariServis.GetCariAdresList(cariId, LastDate, subeId));
         }
 
         /// <summary>
@@ -107,8 +97,7 @@ namespace NordaVio.Controllers
         {
             // Any exception from the PDF service is not caught here and propagates to the
             // framework's error handling.
-            IActionResult f = await _u.CariServis.CariHesapPrintPdf(cariID, ilkTarih, sonTarih, vadeOrtTip);
-            return f;
+            return await _u.CariServis.CariHesapPrintPdf(cariID, ilkTarih, sonTarih, vadeOrtTip);
         }
 
         /// <summary>
@@ -118,8 +107,7 @@ namespace NordaVio.Controllers
         [HttpPost("CariKaydet")]
         public async Task<IslemSonucu> CariKaydet(int cariId, int fiyatTipId, string cariKodu, string cariAdi, string vergiDairesi, string vergiNo, string eposta, int adresId, string adres, string il, string ilce, string telefon)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.CariServis.CariKaydet(cariId, fiyatTipId, cariKodu, cariAdi, vergiDairesi, vergiNo, eposta, adresId, adres, il, ilce, telefon)));
-            return i;
+            return await IslemYap(() => _u.CariServis.CariKaydet(cariId, fiyatTipId, cariKodu, cariAdi, vergiDairesi, vergiNo, eposta, adresId, adres, il, ilce, telefon));
         }
 
         /// <summary>
@@ -129,15 +117,13 @@ namespace NordaVio.Controllers
         [HttpPost("ZiyaretKaydet")]
         public async Task<IslemSonucu> ZiyaretKaydet(int id, int cariId, int cariAdresId, string aciklama)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.CariServis.ZiyaretKaydet(id, cariId, cariAdresId, aciklama)));
-            return i;
+            return await IslemYap(() => _u.CariServis.ZiyaretKaydet(id, cariId, cariAdresId, aciklama));
         }
 
         [HttpPost("ZiyaretCikis")]
         public async Task<IslemSonucu> ZiyaretCikis(int id)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.CariServis.ZiyaretCikis(id)));
-            return i;
+            return await IslemYap(() => _u.CariServis.ZiyaretCikis(id));
         }
 
         /// <summary>
@@ -146,15 +132,13 @@ namespace NordaVio.Controllers
         [HttpGet("GetZiyaretList")]
         public async Task<IslemSonucu<ZiyaretResult>> GetZiyaretList(int? id, int? cariId, DateTime tarih)
         {
-            IslemSonucu<ZiyaretResult> i = await this.IslemYap<ZiyaretResult>(() => _u.CariServis.GetZiyaretList(id, cariId, tarih));
-            return i;
+            return await IslemYap(() => _u.CariServis.GetZiyaretList(id, cariId, tarih));
         }
 
         [HttpGet("EFaturaAliasList")]
         public async Task<IslemSonucu<List<EFaturaAlias>>> EFaturaAliasList(string VergiNo)
         {
-            IslemSonucu<List<EFaturaAlias>> i = await this.IslemYap<List<EFaturaAlias>>(() => _u.CariServis.EFaturaAliasList(VergiNo));
-            return i;
+            return await IslemYap(() => _u.CariServis.EFaturaAliasList(VergiNo));
         }
     }
 
@@ -170,29 +154,25 @@ namespace NordaVio.Controllers
         [HttpGet("GetCekFisList")]
         public async Task<IslemSonucu<CekFisResult>> GetCekFisList(int? ID, DateTime? IlkTarih, DateTime? SonTarih, int? HareketTipId, string BelgeKodu)
         {
-            IslemSonucu<CekFisResult> i = await this.IslemYap<CekFisResult>(() => _u.CekFisServis.GetCekFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu));
-            return i;
+            return await IslemYap(() => _u.CekFisServis.GetCekFisList(ID, IlkTarih, SonTarih, HareketTipId, BelgeKodu));
         }
 
         [HttpGet("GetCekFisDetayList")]
         public async Task<IslemSonucu<CekFisDetayResult>> GetCekFisDetayList(int BelgeID)
         {
-            IslemSonucu<CekFisDetayResult> i = await this.IslemYap<CekFisDetayResult>(() => _u.CekFisServis.GetCekFisDetayList(BelgeID));
-            return i;
+            return await IslemYap(() => _u.CekFisServis.GetCekFisDetayList(BelgeID));
         }
 
         [HttpDelete("CekFisSil")]
         public async Task<IslemSonucu> CekFisSil(int Id, string formAdi, string belgeKodu)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.CekFisServis.CekFisSil(Id, formAdi, belgeKodu)));
-            return i;
+            return await IslemYap(() => _u.CekFisServis.CekFisSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost("CekFisEkleGuncelle")]
         public async Task<IslemSonucu> CekFisEkleGuncelle(CekFisKayitRequest param)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.CekFisServis.CekFisEkleGuncelle(param)));
-            return i;
+            return await IslemYap(() => _u.CekFisServis.CekFisEkleGuncelle(param));
         }
     }
 
@@ -212,8 +192,7 @@ namespace NordaVio.Controllers
         [HttpGet("GetFaturaList")]
         public async Task<IslemSonucu<FaturaResult>> GetFaturaList(int? ID, DateTime? IlkTarih, DateTime? SonTarih, int? DepoID, int? HareketTipId, int? CariID, string BelgeKodu)
         {
-            IslemSonucu<FaturaResult> i = await this.IslemYap<FaturaResult>(() => _u.FaturaServis.GetFaturaList(ID, IlkTarih, SonTarih, DepoID, HareketTipId, CariID, BelgeKodu));
-            return i;
+            return await IslemYap(() => _u.FaturaServis.GetFaturaList(ID, IlkTarih, SonTarih, DepoID, HareketTipId, CariID, BelgeKodu));
         }
 
         /// <summary>
@@ -223,22 +202,19 @@ namespace NordaVio.Controllers
         [HttpGet("GetFaturaDetayList")]
         public async Task<IslemSonucu<FaturaDetayResult>> GetFaturaDetayList(int BelgeID, string BelgeKodu)
         {
-            IslemSonucu<FaturaDetayResult> i = await this.IslemYap<FaturaDetayResult>(() => _u.FaturaServis.GetFaturaDetayList(BelgeID, BelgeKodu));
-            return i;
+            return await IslemYap(() => _u.FaturaServis.GetFaturaDetayList(BelgeID, BelgeKodu));
         }
 
         [HttpDelete("FaturaSil")]
         public async Task<IslemSonucu> FaturaSil(int Id, string formAdi, string belgeKodu)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.FaturaServis.FaturaSil(Id, formAdi, belgeKodu)));
-            return i;
+            return await IslemYap(() => _u.FaturaServis.FaturaSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost("FaturaEkleGuncelle")]
         public async Task<IslemSonucu> FaturaEkleGuncelle(FaturaKayitRequest param)
         {
-            IslemSonucu i = await IslemYap(new Func<Task>(() => _u.FaturaServis.FaturaEkleGuncelle(param)));
-            return i;
+            return await IslemYap(() => _u.FaturaServis.FaturaEkleGuncelle(param));
         }
     }
 }

@@ -16,12 +16,12 @@ namespace NordaVio.Controllers
 
         protected async Task<IslemSonucu<T>> IslemYap<T>(Func<Task<T>> func)
         {
-            var islemSonucu = await _u.IslemServis.IslemYap(func); return islemSonucu;
+            return await _u.IslemServis.IslemYap(func);
         }
 
         protected async Task<IslemSonucu> IslemYap(Func<Task> func)
         {
-            var islemSonucu = await _u.IslemServis.IslemYap(func); return islemSonucu;
+            return await _u.IslemServis.IslemYap(func);
         }
 
         protected IslemSonucu<T> IslemYap<T>(Func<T> func)

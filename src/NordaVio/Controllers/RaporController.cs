@@ -26,8 +26,7 @@ namespace NordaVio.Controllers
         {
             // The dates and vadeOrtTip are bound from the query string and passed on without range
             // checks.
-            var cevap = await IslemYap(() => _u.RaporServis.GetCariHesapEkstresi(cariID, ilkTarih, sonTarih, vadeOrtTip));
-            return cevap;
+            return await IslemYap(() => _u.RaporServis.GetCariHesapEkstresi(cariID, ilkTarih, sonTarih, vadeOrtTip));
         }
 
         [HttpGet]
@@ -36,8 +35,7 @@ namespace NordaVio.Controllers
         {
             // Movement type ids and user ids arrive as single strings and reach the service
             // unparsed.
-            var cevap = await IslemYap(() => _u.RaporServis.GetGunlukIslemRaporu( ilkTarih, sonTarih, haraketTipIds, userIds));
-            return cevap;
+            return await IslemYap(() => _u.RaporServis.GetGunlukIslemRaporu( ilkTarih, sonTarih, haraketTipIds, userIds));
         }
 
         [HttpGet]
@@ -45,9 +43,8 @@ namespace NordaVio.Controllers
         public async Task<IslemSonucu<List<StokBakiyeRow>>> GetStokBakiyeRaporu(string stokIds, int userId, int depoId, int plasiyerId)
         {
             // stokIds is a string list, while user, warehouse and salesperson are each a single
-            // required integer.
-            var cevap = await IslemYap(() => _u.RaporServis.GetStokBakiyeRaporu(stokIds, userId, depoId, plasiyerId));
-            return cevap;
+            // integer.
+            return await IslemYap(() => _u.RaporServis.GetStokBakiyeRaporu(stokIds, userId, depoId, plasiyerId));
         }
     }
 }

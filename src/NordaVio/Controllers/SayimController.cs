@@ -23,18 +23,15 @@ namespace NordaVio.Controllers
         public async Task<IslemSonucu<SayimKayitRequest>> GetSayimList(string belgeId)
         {
             // belgeId is a string here although the delete action takes an integer Id.
-            var cevap = await IslemYap(async () => await _u.SayimServis.GetSayimList(belgeId));
-            return cevap;
+            return await IslemYap(async () => await _u.SayimServis.GetSayimList(belgeId));
         }
 
         [HttpGet]
         [Route("GetSayimBrowse")]
         public async Task<IslemSonucu<SayimBrowseResult>> GetSayimBrowse(string belgeKodu, DateTime? tarih, int depoId)
         {
-            // tarih is optional while depoId is a required integer, so a request without it fails
-            // model binding.
-            var cevap = await IslemYap(async () => await _u.SayimServis.GetSayimBrowse(belgeKodu, tarih, depoId));
-            return cevap;
+            // tarih is optional; a request without depoId binds it as 0.
+            return await IslemYap(async () => await _u.SayimServis.GetSayimBrowse(belgeKodu, tarih, depoId));
         }
 
         [HttpDelete]
@@ -42,8 +39,7 @@ namespace NordaVio.Controllers
         public async Task<IslemSonucu> SayimSil(int Id, string formAdi, string belgeKodu)
         {
             // Besides the id, the form name and document code are forwarded for the delete.
-            var cevap = await IslemYap(() => _u.SayimServis.SayimSil(Id, formAdi, belgeKodu));
-            return cevap;
+            return await IslemYap(() => _u.SayimServis.SayimSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost]
@@ -52,8 +48,7 @@ namespace NordaVio.Controllers
         {
             // The same request type returned by GetSayimList is accepted here for insert or
             // update.
-            var cevap = await IslemYap(() => _u.SayimServis.SayimEkleGuncelle(param));
-            return cevap;
+            return await IslemYap(() => _u.SayimServis.SayimEkleGuncelle(param));
         }
     }
 }

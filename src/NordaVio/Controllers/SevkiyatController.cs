@@ -23,8 +23,7 @@ namespace NordaVio.Controllers
         public async Task<IslemSonucu<SevkiyatList>> GetSevkiyatList(string belgeId)
         {
             // belgeId is passed as a string, unlike the integer Id used for deletion.
-            var cevap = await IslemYap(async () => await _u.SevkiyatServis.GetSevkiyatList(belgeId));
-            return cevap;
+            return await IslemYap(async () => await _u.SevkiyatServis.GetSevkiyatList(belgeId));
         }
 
         [HttpDelete]
@@ -32,8 +31,7 @@ namespace NordaVio.Controllers
         public async Task<IslemSonucu> SevkiyatSil(int Id, string formAdi, string belgeKodu)
         {
             // Id, form name and document code all go to the service together.
-            var cevap = await IslemYap(() => _u.SevkiyatServis.SevkiyatSil(Id, formAdi,belgeKodu));
-            return cevap;
+            return await IslemYap(() => _u.SevkiyatServis.SevkiyatSil(Id, formAdi,belgeKodu));
         }
 
         [HttpPost]
@@ -41,8 +39,7 @@ namespace NordaVio.Controllers
         public async Task<IslemSonucu> SevkiyatEkleGuncelle(SevkiyatKayitRequest param)
         {
             // A single endpoint handles both insert and update of a shipment.
-            var cevap = await IslemYap(() => _u.SevkiyatServis.SevkiyatEkleGuncelle(param));
-            return cevap;
+            return await IslemYap(() => _u.SevkiyatServis.SevkiyatEkleGuncelle(param));
         }
 
     }

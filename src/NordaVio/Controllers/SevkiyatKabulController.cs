@@ -24,8 +24,7 @@ namespace NordaVio.Controllers
         {
             // belgeIds is a string that can name several documents; it reaches the service
             // unparsed.
-            var cevap = await IslemYap(async () => await _u.SevkiyatKabulServis.GetSevkiyatKabulList(belgeIds));
-            return cevap;
+            return await IslemYap(async () => await _u.SevkiyatKabulServis.GetSevkiyatKabulList(belgeIds));
         }
 
         [HttpGet]
@@ -34,8 +33,7 @@ namespace NordaVio.Controllers
         {
             // All warehouse filters are optional; both names and ids of the source and target
             // warehouses can be given.
-            var cevap = await IslemYap(async () => await _u.SevkiyatKabulServis.GetDepoFisBrowse(belgeKodu, tarih, cikisDepoAdi, girisDepoAdi, cikisDepoId, girisDepoId, hareketTipId));
-            return cevap;
+            return await IslemYap(async () => await _u.SevkiyatKabulServis.GetDepoFisBrowse(belgeKodu, tarih, cikisDepoAdi, girisDepoAdi, cikisDepoId, girisDepoId, hareketTipId));
         }
 
         [HttpGet]
@@ -44,8 +42,7 @@ namespace NordaVio.Controllers
         {
             // Detail rows for several documents come back in one call, optionally filtered by
             // barcode or stock name.
-            var cevap = await IslemYap(async () => await _u.SevkiyatKabulServis.GetDepoFisTopluDetayBrowse(belgeIds, barkod, stokAdi));
-            return cevap;
+            return await IslemYap(async () => await _u.SevkiyatKabulServis.GetDepoFisTopluDetayBrowse(belgeIds, barkod, stokAdi));
         }
 
         /// <summary>
@@ -56,8 +53,7 @@ namespace NordaVio.Controllers
         [Route("SevkiyatKabulGuncelle")]
         public async Task<IslemSonucu> SevkiyatKabulGuncelle(SevkiyatKabulKayitRequest param)
         {
-            var cevap = await IslemYap(() => _u.SevkiyatKabulServis.SevkiyatKabulGuncelle(param));
-            return cevap;
+            return await IslemYap(() => _u.SevkiyatKabulServis.SevkiyatKabulGuncelle(param));
         }
 
         [HttpDelete]
@@ -66,8 +62,7 @@ namespace NordaVio.Controllers
         {
             // Deletion works on the same multi-document string as the list calls, not on a single
             // integer id.
-            var cevap = await IslemYap(() => _u.SevkiyatKabulServis.SevkiyatKabulSil(belgeIds));
-            return cevap;
+            return await IslemYap(() => _u.SevkiyatKabulServis.SevkiyatKabulSil(belgeIds));
         }
 
 

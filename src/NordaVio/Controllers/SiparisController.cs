@@ -23,8 +23,7 @@ namespace NordaVio.Controllers
         {
             // Every filter is optional; a null date bound leaves that side of the range to the
             // service.
-            var cevap = await IslemYap(() => _u.SiparisServis.GetSiparisList(ID, IlkTarih, SonTarih, DepoID, HareketTipId, CariID, BelgeKodu));
-            return cevap;
+            return await IslemYap(() => _u.SiparisServis.GetSiparisList(ID, IlkTarih, SonTarih, DepoID, HareketTipId, CariID, BelgeKodu));
         }
 
         [HttpGet]
@@ -33,8 +32,7 @@ namespace NordaVio.Controllers
         {
             // The detail list takes a required integer document id, unlike the nullable ID of the
             // list.
-            var cevap = await IslemYap(async () => await _u.SiparisServis.GetSiparisDetayList(BelgeID));
-            return cevap;
+            return await IslemYap(async () => await _u.SiparisServis.GetSiparisDetayList(BelgeID));
         }
         
         [HttpDelete]
@@ -43,8 +41,7 @@ namespace NordaVio.Controllers
         {
             // Id, form name and document code are forwarded together, as in the other slip
             // deletes.
-            var cevap = await IslemYap(() => _u.SiparisServis.SiparisSil(Id, formAdi, belgeKodu));
-            return cevap;
+            return await IslemYap(() => _u.SiparisServis.SiparisSil(Id, formAdi, belgeKodu));
         }
 
         [HttpPost]
@@ -52,8 +49,7 @@ namespace NordaVio.Controllers
         public async Task<IslemSonucu> SiparisEkleGuncelle(SiparisKayitRequest param)
         {
             // One endpoint serves both insert and update of an order.
-            var cevap = await IslemYap(() => _u.SiparisServis.SiparisEkleGuncelle(param));
-            return cevap;
+            return await IslemYap(() => _u.SiparisServis.SiparisEkleGuncelle(param));
         }
     }
 }

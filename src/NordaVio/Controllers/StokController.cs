@@ -73,7 +73,7 @@ namespace NordaVio.Controllers
         [HttpPost("StokKaydet")]
         public async Task<IslemSonucu> StokKaydet(string barkod, string stokAdi, int kdvId, int departman, int birimId)
         {
-            return await IslemYap(new Func<Task>(() => _u.StokServis.StokKaydet(barkod, stokAdi, kdvId, departman, birimId)));
+            return await IslemYap(() => _u.StokServis.StokKaydet(barkod, stokAdi, kdvId, departman, birimId));
         }
 
         [HttpGet("UrunInceleme")]
@@ -115,7 +115,7 @@ namespace NordaVio.Controllers
         [HttpPost("StokKaydetMobile")]
         public async Task<IslemSonucu> StokKaydetMobile(StokKayitModel param)
         {
-            return await IslemYap(new Func<Task>(() => _u.StokServis.StokKaydetMobile(param)));
+            return await IslemYap(() => _u.StokServis.StokKaydetMobile(param));
         }
     }
 }

@@ -32,8 +32,7 @@ namespace VelbeVik.Controllers
         public async Task<IslemSonucu> PosPromosyonInitialize(int subeid)
         {
             // IslemYap wraps the service call and returns its outcome as IslemSonucu.
-            var sonuc = await IslemYap(() => { return _u.PosBekletmeServis.PosPromosyonInitialize(subeid); });
-            return sonuc;
+            return await IslemYap(() => { return _u.PosBekletmeServis.PosPromosyonInitialize(subeid); });
         }
         /// <summary>
         /// Promosyonun geçerli olup olmadığı bilgisi sorgular
@@ -47,8 +46,7 @@ namespace VelbeVik.Controllers
         [HttpGet("GetPromosyonUrunKontrol")]
         public async Task<IslemSonucu<List<PromosyonUrun>>> GetPromosyonUrunKontrol(string cariTipi, int pluNo, double miktar, double tutar, string cariKodu)
         {
-            var sonuc = await IslemYap(() => { return _u.PosBekletmeServis.GetPromosyonUrunKontrol(cariTipi, pluNo, miktar, tutar , cariKodu); });
-            return sonuc;
+            return await IslemYap(() => { return _u.PosBekletmeServis.GetPromosyonUrunKontrol(cariTipi, pluNo, miktar, tutar , cariKodu); });
         }
         /// <summary>
         /// Pos Bekleme sil
@@ -57,8 +55,7 @@ namespace VelbeVik.Controllers
         [HttpDelete("PosBekletmeSil")]
         public async Task<IslemSonucu> PosBekletmeSil()
         {
-            var sonuc = await IslemYap(() => { return _u.PosBekletmeServis.PosBekletmeSil(); });
-            return sonuc;
+            return await IslemYap(() => { return _u.PosBekletmeServis.PosBekletmeSil(); });
         }
 
         /// <summary>
@@ -70,8 +67,7 @@ namespace VelbeVik.Controllers
         public async Task<IslemSonucu> PosBekletmeEkleGuncelle(PosBekletmeKayitRequest param)
         {
             // Head and lines go to the service as one request.
-            var sonuc = await IslemYap(() => { return _u.PosBekletmeServis.PosBekletmeEkleGuncelle(param); });
-            return sonuc;
+            return await IslemYap(() => { return _u.PosBekletmeServis.PosBekletmeEkleGuncelle(param); });
         }
         /// <summary>
         /// Promosyon tutarların kontrolünü yapar
@@ -85,8 +81,7 @@ namespace VelbeVik.Controllers
         [HttpGet("PromosyonTutarKontrol")]
         public async Task<IslemSonucu<List<PromosyonTutar>>> PromosyonTutarKontrol(string cariTipi, double araToplam, string cariKodu, int? puanPromosyon, int kisiSayisi)
         {
-            var sonuc = await IslemYap(() => { return _u.PosBekletmeServis.PromosyonTutarKontrol(cariTipi, araToplam, cariKodu, puanPromosyon, kisiSayisi); });
-            return sonuc;
+            return await IslemYap(() => { return _u.PosBekletmeServis.PromosyonTutarKontrol(cariTipi, araToplam, cariKodu, puanPromosyon, kisiSayisi); });
         }
     }
 }
