@@ -184,7 +184,6 @@ namespace NordaVio.Servis
 
                 #region BANKA FİŞ DETAY KAYIT & GÜNCELLEME & SİLME
 
-                int sira = 1;
 
                 foreach (var item in detaylar)
                 {
@@ -237,7 +236,6 @@ namespace NordaVio.Servis
                         parametreler,
                         transaction: transaction,
                         commandType: CommandType.StoredProcedure);
-                    sira = sira + 1;
                 }
 
 

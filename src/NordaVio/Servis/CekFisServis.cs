@@ -149,11 +149,10 @@ namespace NordaVio.Servis
                 pars.Add("@TOPLAMTUTARYAZI", U.GenelServis.YaziIle(Math.Round(main.TOPLAMTUTAR, 2)));
                 pars.Add("@ACIKLAMA", main.ACIKLAMA);
                 pars.Add("@RETURNID", dbType: DbType.Int32, direction: ParameterDirection.ReturnValue);
-                var result = conn.Execute(main.ID > 0 ? "SP_CEK_MAIN_UPDATE" : "SP_CEK_MAIN_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
+                conn.Execute(main.ID > 0 ? "SP_CEK_MAIN_UPDATE" : "SP_CEK_MAIN_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
                 // The procedure's return value is the document id. Detail rows and the accounting
                 // post need it, especially on insert, where main.ID is 0.
                 BELGEID = pars.Get<Int32>("@RETURNID");
-                int i = 1;
                 foreach (var d in detaylar)
                 {
                     pars = new DynamicParameters();
@@ -162,7 +161,7 @@ namespace NordaVio.Servis
                     if (d.ISDELETE == 1) //silinmek üzere işaretlenmiş...
                     {
                         pars.Add("@ID", d.ID);
-                        var deleteResult = conn.Execute("SP_CEK_DETAY_DELETE", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
+                        conn.Execute("SP_CEK_DETAY_DELETE", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
                     }
                     else
                     {
@@ -181,8 +180,7 @@ namespace NordaVio.Servis
                         pars.Add("@TUTAR", d.TUTAR);
                         pars.Add("@RESIM", "");
 
-                        var detayResult = conn.ExecuteScalar<int>(d.ID > 0 ? "SP_CEK_DETAY_UPDATE" : "SP_CEK_DETAY_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
-                        i++;
+                        conn.ExecuteScalar<int>(d.ID > 0 ? "SP_CEK_DETAY_UPDATE" : "SP_CEK_DETAY_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
                     }
                 }
 
@@ -190,7 +188,7 @@ namespace NordaVio.Servis
                 {
                     pars = new DynamicParameters();
                     pars.Add("@BELGEID", BELGEID);
-                    var resultMuha = conn.Execute("SP_CEK_FIS_MUHASEBE_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
+                    conn.Execute("SP_CEK_FIS_MUHASEBE_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
                 }
                 await U.GenelServis.Log(formAdi, (main.ID > 0) ? "U" : "I", main.BELGEKODU, main.BELGEKODU);
                 // Commit comes after the log call, so a logging failure also rolls the save back.

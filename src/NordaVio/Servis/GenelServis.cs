@@ -33,10 +33,7 @@ namespace NordaVio.Servis
             // included.
             param.Add("@SONTARIH", DateTime.Now);
             var obj = await conn.QueryAsync<Log>("SP_LOG_BROWSE", param, commandType: CommandType.StoredProcedure, commandTimeout: 600);
-            var result = new List<Log>();
-            result = obj.ToList();
-
-            return result;
+            return obj.ToList();
         }
         public async Task<List<Settings>> SettingsList(int recordcount, int id, string name)
         {
@@ -56,10 +53,7 @@ namespace NordaVio.Servis
                 param.Add("@NAME", name);
             }
             var obj = await conn.QueryAsync<Settings>("SP_SETTINGS_LIST", param, commandType: CommandType.StoredProcedure, commandTimeout: 600);
-            var result = new List<Settings>();
-            result = obj.ToList();
-
-            return result;
+            return obj.ToList();
         }
         public async Task<List<MasrafMerkezi>> MasrafMerkeziList(int recordcount, int id, int subeid, string subekodu)
         {
@@ -82,10 +76,7 @@ namespace NordaVio.Servis
                 param.Add("@SUBEKODU", subekodu);
             }
             var obj = await conn.QueryAsync<MasrafMerkezi>("SP_MASRAF_MERKEZI_LIST", param, commandType: CommandType.StoredProcedure, commandTimeout: 600);
-            var result = new List<MasrafMerkezi>();
-            result = obj.ToList();
-
-            return result;
+            return obj.ToList();
         }
         public async Task<List<OzelKodFatura>> FaturaOzelKodList(int recordcount, int id, string ozelkod)
         {
@@ -103,10 +94,7 @@ namespace NordaVio.Servis
                 param.Add("@OZELKOD", ozelkod);
             }
             var obj = await conn.QueryAsync<OzelKodFatura>("SP_OZEL_KOD_FATURA_LIST", param, commandType: CommandType.StoredProcedure, commandTimeout: 600);
-            var result = new List<OzelKodFatura>();
-            result = obj.ToList();
-
-            return result;
+            return obj.ToList();
         }
 
         public async Task<List<Doviz>> DovizKuru()
@@ -115,10 +103,7 @@ namespace NordaVio.Servis
             // 'S' selects one side of the current rate list, passed as a single character.
             param.Add("@ALISSATIS", 'S');
             var obj = await conn.QueryAsync<Doviz>("SP_DOVIZ_GUNCEL_KUR_LIST", param, commandType: CommandType.StoredProcedure, commandTimeout: 600);
-            var result = new List<Doviz>();
-            result = obj.ToList();
-
-            return result;
+            return obj.ToList();
         }
 
         /// <summary>
@@ -241,11 +226,9 @@ namespace NordaVio.Servis
             var dinamicParam = new DynamicParameters();
             dinamicParam.Add("@USERID", U.AktifKullanici.Kullanici.ID);
             var dinamicData = await conn.QueryAsync<Settings>("SP_USER_SETTINGS_PERMISSION_LIST", dinamicParam, commandType: CommandType.StoredProcedure, commandTimeout: 300);
-            var dinamicObj = new List<Settings>();
-            dinamicObj = dinamicData.ToList();
             // Only when the user setting ELTERMINALIFIYATGORME is exactly "0" is the list narrowed
             // to the configured ids. A missing setting leaves every type visible.
-            var ayar = dinamicObj.FirstOrDefault(s => s.NAME == "ELTERMINALIFIYATGORME");
+            var ayar = dinamicData.FirstOrDefault(s => s.NAME == "ELTERMINALIFIYATGORME");
             var eltrminalFiyat = ayar?.VALUE == "0";
             // A 0 for an unset id stays in this list, so a price type with ID 0 would also pass
             // the filter.
@@ -286,13 +269,10 @@ namespace NordaVio.Servis
         /// </summary>
         public async Task Print(int depoId, int belgeId, string procedures, string dosyaAdi)
         {
-            // Uses U.GenelServis rather than this instance, so the depot list comes from the
-            // shared unit of work's service.
             var depolarResponse = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
-            var obj = depolarResponse;
             // Null when depoId is not among the user's warehouses; the next use of depo.CONNSTR
             // then throws.
-            var depo = obj.depo.Where(m => m.ID == depoId).FirstOrDefault();
+            var depo = depolarResponse.depo.Where(m => m.ID == depoId).FirstOrDefault();
 
             var param = new DynamicParameters();
             param.Add("@BELGEID", belgeId);
@@ -322,7 +302,7 @@ namespace NordaVio.Servis
                 // The job row gets the document id, the comma-separated procedure list and the
                 // report file name. GetPrintPdf later feeds those same procedure names to
                 // getDatasets.
-                var result = await connSube.ExecuteAsync("SP_PRINT_LIST_INSERT", param, null, commandTimeout: 600, CommandType.StoredProcedure);
+                await connSube.ExecuteAsync("SP_PRINT_LIST_INSERT", param, null, commandTimeout: 600, CommandType.StoredProcedure);
                 connSube.Close();
                 connSube.Dispose();
                 Basarili("OK");

@@ -58,9 +58,8 @@ namespace NordaVio.Servis
                 param.Add("@BELGEKODU", BelgeKodu);
             }
             var table = await this.conn.QueryAsync<IrsaliyeRow>("SP_IRSALIYE_MAIN_MOBILE_SATIS_LIST", param, null, 600,CommandType.StoredProcedure);
-            var r = table;
             var result = new IrsaliyeResult();
-            result.Irsaliyeler = r.ToList();
+            result.Irsaliyeler = table.ToList();
             return result;
         }
 
@@ -73,9 +72,8 @@ namespace NordaVio.Servis
 
 
             var table = await this.conn.QueryAsync<IrsaliyeDetayRow>("SP_IRSALIYE_DETAY_LIST", param, null, 600, CommandType.StoredProcedure);
-            var r = table;
             var result = new IrsaliyeDetayResult();
-            result.IrsaliyeDetaylari = r.ToList();
+            result.IrsaliyeDetaylari = table.ToList();
             return result;
         }
 

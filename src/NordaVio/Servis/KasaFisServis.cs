@@ -166,7 +166,6 @@ namespace NordaVio.Servis
                 // this ID.
                 ID = filters.Get<int>("@RETURNID");
 
-                var sira = 1;
                 foreach (var detay in detaylar)
                 {
                     filters = new DynamicParameters();
@@ -203,7 +202,6 @@ namespace NordaVio.Servis
 
                         conn.ExecuteScalar<int>(detay.ID > 0 ? "SP_KASA_FIS_DETAY_UPDATE" : "SP_KASA_FIS_DETAY_INSERT", filters, transaction, commandType: CommandType.StoredProcedure);
 
-                        sira++;
                     }
                 }
 

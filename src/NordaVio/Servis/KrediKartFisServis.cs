@@ -41,9 +41,8 @@ namespace NordaVio.Servis
             if (!string.IsNullOrEmpty(BelgeKodu)) p.Add("@BELGEKODU", BelgeKodu);
             p.Add("@CREATEUSERID", U.AktifKullanici.Id);
             var r = await conn.QueryAsync<KrediKartFisMainRow>("SP_BANKA_KREDI_KART_TAHSILAT_FIS_MAIN_MOBILE_LIST",p, null, 600, CommandType.StoredProcedure);
-            var r1 = r.ToList();
             var r2 = new KrediKartFisResult();
-            r2.krediKartFisleri = r1;
+            r2.krediKartFisleri = r.ToList();
             return r2;
         }
 
@@ -52,9 +51,8 @@ namespace NordaVio.Servis
             DynamicParameters p = new DynamicParameters();
             p.Add("@BELGEID", BelgeID);
             var r = await conn.QueryAsync<KrediKartFisDetayRow>("SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_LIST",p, null, 600, CommandType.StoredProcedure);
-            var r1 = r.ToList();
             var r2 = new KrediKartFisDetayResult();
-            r2.krediKartFisDetaylari = r1;
+            r2.krediKartFisDetaylari = r.ToList();
             return r2;
         }
 
@@ -160,7 +158,6 @@ namespace NordaVio.Servis
                 conn.Execute(main.ID > 0 ? "SP_BANKA_KREDI_KART_TAHSILAT_FIS_MAIN_UPDATE" : "SP_BANKA_KREDI_KART_TAHSILAT_FIS_MAIN_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
                 ID = p.Get<int>("@RETURNID");
 
-                int SATIRNO = 1;
                 foreach (KrediKartFisDetayRow d1 in detaylar)
                 {
                     p = new DynamicParameters();
@@ -184,7 +181,6 @@ namespace NordaVio.Servis
                         p.Add("@TAKSITATLATMA", d1.TAKSITATLATMA);
                         p.Add("@KREDIKARTNO", d1.KREDIKARTNO);
                         conn.ExecuteScalar<int>(d1.ID > 0 ? "SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_UPDATE" : "SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
-                        SATIRNO++;
                     }
                 }
                 // Posting runs inside the same transaction, so a failure here rolls back the slip

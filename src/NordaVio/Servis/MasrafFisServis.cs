@@ -16,7 +16,6 @@ namespace NordaVio.Servis
     public class MasrafFisServis : ServisTemel
     {
         IConfiguration _config;
-        int BELGEID;
 
         public MasrafFisServis(UnitOfWork u, IConfiguration config, IDbConnection connection) : base(u, config, connection)
         {
@@ -69,7 +68,6 @@ namespace NordaVio.Servis
             // cards. Any other letter returns a result with no list filled.
             if (ODEMETIPI[0]=='K')
             {
-                conn.ConnectionString=_config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
                 conn.ConnectionString = _config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
                 var kasalar = await conn.QueryAsync<OdemeKasaResponse>("SP_KASA_MAIN_BROWSE", p, null,600, CommandType.StoredProcedure);
                 result.OdemeKasalari = kasalar.ToList();
@@ -225,7 +223,6 @@ namespace NordaVio.Servis
                 // only source of the ID that the lines below are linked to through @BELGEID.
                 BelgeID = p.Get<int>("@RETURNID");
 
-                int i = 1;
                 foreach (var detay in detaylar)
                 {
 
@@ -243,7 +240,6 @@ namespace NordaVio.Servis
                     }
                     else
                     {
-                        p = new DynamicParameters();
                         if (detay.ID != 0) { p.Add("@ID", detay.ID); }
                         p.Add("@BELGEID", BelgeID);
                         p.Add("@MASRAFTIPID", detay.MASRAFTIPID);
@@ -255,7 +251,6 @@ namespace NordaVio.Servis
                         p.Add("@ACIKLAMA", detay.ACIKLAMA);
                         p.Add("@MASRAFMERKEZIID", detay.MASRAFMERKEZIID);
                         conn.Execute(detay.ID > 0 ? "SP_MASRAF_DETAY_UPDATE" : "SP_MASRAF_DETAY_INSERT", p, commandType: CommandType.StoredProcedure, transaction: transaction);
-                        i++;
                     }
 
                 }

@@ -546,9 +546,7 @@ namespace NordaVio.Servis
 
             
 
-            StokETicaretImages retVal = results.FirstOrDefault();
-
-            return retVal;
+            return results.FirstOrDefault();
         }
 
         public byte[] GetResim(string path, string resimFileName)
@@ -650,10 +648,7 @@ namespace NordaVio.Servis
             IEnumerable<StokGrupItem> results = await conn.QueryAsync<StokGrupItem>("SP_STOK_GRUP_LIST", commandTimeout: 600,
                             commandType: CommandType.StoredProcedure);
 
-            List<StokGrupItem> retVal = new List<StokGrupItem>();
-
-            retVal = results.ToList();
-            return retVal;
+            return results.ToList();
         }
 
         public async Task<List<Reyon>> GetReyonList(int id, string reyonKodu, string reyonAdi)

@@ -155,7 +155,7 @@ namespace VelbeVik.Servis
                     p.Add("@ACIKLAMA", item.ACIKLAMA);
                     p.Add("@BARKODTYPE", item.BARKODTYPE);
 
-                    var result = conn.ExecuteScalar<int>("SP_POS_BEKLETME_DETAY_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
+                    conn.ExecuteScalar<int>("SP_POS_BEKLETME_DETAY_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
                 }
 
                 transaction.Commit();
