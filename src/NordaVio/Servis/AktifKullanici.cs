@@ -11,13 +11,13 @@ namespace NordaVio.Servis
     public class AktifKullanici : IAktifKullanici, IServis
     {
         protected UnitOfWork U { get; }
-        public AktifKullanici(IHttpContextAccessor contex, UnitOfWork u)
+        public AktifKullanici(IHttpContextAccessor httpContextAccessor, UnitOfWork u)
         {
             U = u;
             // Uses the id claim first, then any claim type ending in nameidentifier; Id is null
             // when neither exists.
-            Id = contex.HttpContext.User.Claims?.FirstOrDefault(c => c.Type == "id")?.Value ??
-            contex.HttpContext.User.Claims?.FirstOrDefault(c => c.Type.EndsWith("nameidentifier"))?.Value;
+            Id = httpContextAccessor.HttpContext.User.Claims?.FirstOrDefault(c => c.Type == "id")?.Value ??
+            httpContextAccessor.HttpContext.User.Claims?.FirstOrDefault(c => c.Type.EndsWith("nameidentifier"))?.Value;
         }
 
         public string Id { get; }

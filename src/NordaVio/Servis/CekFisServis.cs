@@ -53,11 +53,11 @@ namespace NordaVio.Servis
         }
         public async Task CekFisSil(int Id, string formAdi, string belgeKodu)
         {
-            var cf = await GetCekFisList(Id, null, null, null, null);
+            var mevcutFis = await GetCekFisList(Id, null, null, null, null);
             // The document's own stored date is used for the lock check, so a caller cannot dodge
             // a locked period by sending another date. An unknown Id leaves the list empty and
             // indexing [0] throws before the try block.
-            DateTime currentMovementDate = cf.CekFisleri[0].BELGETARIHI;
+            DateTime currentMovementDate = mevcutFis.CekFisleri[0].BELGETARIHI;
             var kilit = await U.GenelServis.KilitKontrol(formAdi, currentMovementDate);
             if (kilit.ID > 0)
             {
@@ -92,10 +92,10 @@ namespace NordaVio.Servis
             DateTime currentMovementDate = param.main.BELGETARIHI;
             if (param.main.ID > 0)
             {
-                var cf = await GetCekFisList(param.main.ID, null, null, null, null);
+                var mevcutFis = await GetCekFisList(param.main.ID, null, null, null, null);
                 // On update, the lock is checked against the saved date and the incoming one. This
                 // stops a document being moved out of or into a locked period.
-                currentMovementDate = cf.CekFisleri[0].BELGETARIHI;
+                currentMovementDate = mevcutFis.CekFisleri[0].BELGETARIHI;
             }
             var kilit = await U.GenelServis.KilitKontrol(formAdi, currentMovementDate);
             if (kilit.ID == 0 && param.main.ID > 0)
@@ -153,34 +153,34 @@ namespace NordaVio.Servis
                 // The procedure's return value is the document id. Detail rows and the accounting
                 // post need it, especially on insert, where main.ID is 0.
                 BELGEID = pars.Get<Int32>("@RETURNID");
-                foreach (var d in detaylar)
+                foreach (var detay in detaylar)
                 {
                     pars = new DynamicParameters();
                     // Rows flagged for deletion only need their ID; every other field of the row
                     // is ignored.
-                    if (d.ISDELETE == 1) //silinmek üzere işaretlenmiş...
+                    if (detay.ISDELETE == 1) //silinmek üzere işaretlenmiş...
                     {
-                        pars.Add("@ID", d.ID);
+                        pars.Add("@ID", detay.ID);
                         conn.Execute("SP_CEK_DETAY_DELETE", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
                     }
                     else
                     {
                         // A detail ID of 0 means the row is new and goes to the insert procedure;
                         // a positive ID updates the existing row.
-                        if (d.ID != 0) { pars.Add("@ID", d.ID); }
+                        if (detay.ID != 0) { pars.Add("@ID", detay.ID); }
                         pars.Add("@BELGEID", BELGEID);
-                        pars.Add("@CEKNO", d.CEKNO);
-                        pars.Add("@VADETARIHI", Convert.ToDateTime(d.VADETARIHI.ToShortDateString()));
-                        pars.Add("@BANKAADI", d.BANKAADI);
-                        pars.Add("@HESAPNO", d.HESAPNO);
-                        pars.Add("@ACIKLAMA", d.ACIKLAMA);
-                        pars.Add("@DOVIZID", d.DOVIZID != 0 ? d.DOVIZID : 1);
-                        pars.Add("@DOVIZKURU", d.DOVIZKURU != 0 ? d.DOVIZKURU : 1);
-                        pars.Add("@DOVIZTUTARI", d.DOVIZTUTARI);
-                        pars.Add("@TUTAR", d.TUTAR);
+                        pars.Add("@CEKNO", detay.CEKNO);
+                        pars.Add("@VADETARIHI", Convert.ToDateTime(detay.VADETARIHI.ToShortDateString()));
+                        pars.Add("@BANKAADI", detay.BANKAADI);
+                        pars.Add("@HESAPNO", detay.HESAPNO);
+                        pars.Add("@ACIKLAMA", detay.ACIKLAMA);
+                        pars.Add("@DOVIZID", detay.DOVIZID != 0 ? detay.DOVIZID : 1);
+                        pars.Add("@DOVIZKURU", detay.DOVIZKURU != 0 ? detay.DOVIZKURU : 1);
+                        pars.Add("@DOVIZTUTARI", detay.DOVIZTUTARI);
+                        pars.Add("@TUTAR", detay.TUTAR);
                         pars.Add("@RESIM", "");
 
-                        conn.ExecuteScalar<int>(d.ID > 0 ? "SP_CEK_DETAY_UPDATE" : "SP_CEK_DETAY_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
+                        conn.ExecuteScalar<int>(detay.ID > 0 ? "SP_CEK_DETAY_UPDATE" : "SP_CEK_DETAY_INSERT", pars, transaction: transaction, commandType: CommandType.StoredProcedure);
                     }
                 }
 

@@ -223,17 +223,17 @@ namespace NordaVio.Servis
             conn.ConnectionString = _config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
             var data = await conn.QueryAsync<FiyatTipi>("SP_MOBILE_SATIS_FIYAT_TIP_LIST", param, commandType: CommandType.StoredProcedure, commandTimeout: 600);
 
-            var dinamicParam = new DynamicParameters();
-            dinamicParam.Add("@USERID", U.AktifKullanici.Kullanici.ID);
-            var dinamicData = await conn.QueryAsync<Settings>("SP_USER_SETTINGS_PERMISSION_LIST", dinamicParam, commandType: CommandType.StoredProcedure, commandTimeout: 300);
+            var ayarParam = new DynamicParameters();
+            ayarParam.Add("@USERID", U.AktifKullanici.Kullanici.ID);
+            var kullaniciAyarlari = await conn.QueryAsync<Settings>("SP_USER_SETTINGS_PERMISSION_LIST", ayarParam, commandType: CommandType.StoredProcedure, commandTimeout: 300);
             // Only when the user setting ELTERMINALIFIYATGORME is exactly "0" is the list narrowed
             // to the configured ids. A missing setting leaves every type visible.
-            var ayar = dinamicData.FirstOrDefault(s => s.NAME == "ELTERMINALIFIYATGORME");
-            var eltrminalFiyat = ayar?.VALUE == "0";
+            var ayar = kullaniciAyarlari.FirstOrDefault(s => s.NAME == "ELTERMINALIFIYATGORME");
+            var fiyatTipleriKisitli = ayar?.VALUE == "0";
             // A 0 for an unset id stays in this list, so a price type with ID 0 would also pass
             // the filter.
             var izinliIdler = new List<int> { SatisFiyatTipId1, SatisFiyatTipId2, SatisFiyatTipId3 };
-            var results = eltrminalFiyat ? data.Where(f => izinliIdler.Contains(f.ID)).ToList() : data.ToList();
+            var results = fiyatTipleriKisitli ? data.Where(f => izinliIdler.Contains(f.ID)).ToList() : data.ToList();
             return new FiyatTipleri() { fiyattipi = results };
         }
         public async Task<PrintListResult> GetPrintList(string formAdi)
@@ -402,10 +402,10 @@ namespace NordaVio.Servis
             return new FileStreamResult(stream, "application/pdf") { FileDownloadName = "Belge.pdf" };
         }
 
-        public async Task Log(string formaAdi, string islemTipi, string oncekiKod, string yeniKod)
+        public async Task Log(string formAdi, string islemTipi, string oncekiKod, string yeniKod)
         {
             var param = new DynamicParameters();
-            param.Add("@FORMADI", formaAdi);
+            param.Add("@FORMADI", formAdi);
             // Keys "@ONCEKIKOD " and "@YENIKOD " include a trailing space in the name passed to
             // the procedure.
             param.Add("@USERID", U.AktifKullanici.Id);

@@ -86,8 +86,8 @@ namespace NordaVio.Servis
 
             // Takes the first row for this ID, so a missing note throws here and is not reported
             // through Hata. The lock check runs before anything is deleted.
-            var _kilitkontrol = await U.GenelServis.KilitKontrol(formAdi, list.Irsaliyeler[0].BELGETARIHI);
-            if (_kilitkontrol.ID > 0)
+            var kilit = await U.GenelServis.KilitKontrol(formAdi, list.Irsaliyeler[0].BELGETARIHI);
+            if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ.SİLME İŞLEMİ YAPILAMAZ .!!!");
                 return;
@@ -140,7 +140,7 @@ namespace NordaVio.Servis
             {
                 formAdi = "frmIrsaliyeKayitSatisIade";
             }
-            DateTime _kilitkontrol_tarih = param.main.BELGETARIHI;
+            DateTime kilitTarihi = param.main.BELGETARIHI;
        
             if (param.main.ID>0)
             {
@@ -148,17 +148,17 @@ namespace NordaVio.Servis
                 // When an existing note is edited, the lock is checked against the date already
                 // stored and the incoming date. This keeps a note from being moved out of or into
                 // a locked period by changing its date.
-                _kilitkontrol_tarih = list.Irsaliyeler[0].BELGETARIHI;
+                kilitTarihi = list.Irsaliyeler[0].BELGETARIHI;
 
             }
 
 
-            var _kilitkontrol = await U.GenelServis.KilitKontrol(formAdi, _kilitkontrol_tarih);
-            if (_kilitkontrol.ID == 0 && param.main.ID > 0)
+            var kilit = await U.GenelServis.KilitKontrol(formAdi, kilitTarihi);
+            if (kilit.ID == 0 && param.main.ID > 0)
             {
-                _kilitkontrol = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
+                kilit = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
             }
-            if (_kilitkontrol.ID > 0)
+            if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");
                 return;
@@ -176,11 +176,11 @@ namespace NordaVio.Servis
             }
             IDbTransaction transaction = conn.BeginTransaction();
             // The depot list is fetched after the transaction has begun. If main.DEPOID is not
-            // among this user's depots, _depos is null and reading MASRAFMERKEZIID below throws,
+            // among this user's depots, depo is null and reading MASRAFMERKEZIID below throws,
             // which rolls back.
-            var __depolar = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
+            var depolar = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
 
-            var _depos = (from m in __depolar.depo where m.ID == main.DEPOID select m).FirstOrDefault();
+            var depo = (from m in depolar.depo where m.ID == main.DEPOID select m).FirstOrDefault();
             try
             {
 
@@ -224,7 +224,7 @@ namespace NordaVio.Servis
                 ddata.Add("@DEPOID", main.DEPOID);
                 ddata.Add("@DOVIZID", main.DOVIZID);
                 ddata.Add("@FIYATTIPID", main.FIYATTIPID);
-                ddata.Add("@MASRAFMERKEZIID", _depos.MASRAFMERKEZIID);
+                ddata.Add("@MASRAFMERKEZIID", depo.MASRAFMERKEZIID);
                 ddata.Add("@ISKDVDAHIL", main.ISKDVDAHIL);
                 ddata.Add("@ISVADELI", main.ISVADELI);
                 ddata.Add("@SATISTIPI", main.SATISTIPI);

@@ -62,14 +62,14 @@ namespace NordaVio.Servis
         /// </summary>
         public async Task KrediKartFisSil(int Id,string formAdi,string belgeKodu)
         {
-            var rm = await GetKrediKartFisList(Id,null,null,null,null);
-            DateTime t = rm.krediKartFisleri[0].BELGETARIHI;
+            var mevcutFis = await GetKrediKartFisList(Id,null,null,null,null);
+            DateTime belgeTarihi = mevcutFis.krediKartFisleri[0].BELGETARIHI;
 
             // A lock row with ID > 0 blocks the delete; the message is reported through Hata and
             // nothing is removed.
-            var k = await U.GenelServis.KilitKontrol(formAdi, t);
+            var kilit = await U.GenelServis.KilitKontrol(formAdi, belgeTarihi);
 
-            if (k.ID > 0)
+            if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ.SİLME İŞLEMİ YAPILAMAZ .!!!");
                 return;
@@ -106,19 +106,19 @@ namespace NordaVio.Servis
             DynamicParameters p;
             int ID = 0;
             string formAdi = "frmKrediKartTahsilatFisKayit";
-            DateTime t = param.main.BELGETARIHI;
+            DateTime belgeTarihi = param.main.BELGETARIHI;
             // For an existing slip the lock is checked against its stored date and the submitted
             // one, so changing the date moves it neither out of nor into a locked period.
             if (param.main.ID > 0)
             {
-                var rm = await GetKrediKartFisList(param.main.ID, null, null, null, null);
-                t = rm.krediKartFisleri[0].BELGETARIHI;
+                var mevcutFis = await GetKrediKartFisList(param.main.ID, null, null, null, null);
+                belgeTarihi = mevcutFis.krediKartFisleri[0].BELGETARIHI;
             }
-            var k = await U.GenelServis.KilitKontrol(formAdi, t);
-            if (k.ID == 0 && param.main.ID > 0)
-                k = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
+            var kilit = await U.GenelServis.KilitKontrol(formAdi, belgeTarihi);
+            if (kilit.ID == 0 && param.main.ID > 0)
+                kilit = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);
 
-            if (k.ID > 0)
+            if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");
                 return;
@@ -131,8 +131,8 @@ namespace NordaVio.Servis
                 conn.Open();
             IDbTransaction transaction = conn.BeginTransaction();
             //DEPO
-            var d = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
-            var depo = d.depo.Where(m => m.ID == main.DEPOID).FirstOrDefault();
+            var depolar = await U.GenelServis.GetDepoList(Convert.ToInt32(U.AktifKullanici.Id), null);
+            var depo = depolar.depo.Where(m => m.ID == main.DEPOID).FirstOrDefault();
             try
             {
 
@@ -158,29 +158,29 @@ namespace NordaVio.Servis
                 conn.Execute(main.ID > 0 ? "SP_BANKA_KREDI_KART_TAHSILAT_FIS_MAIN_UPDATE" : "SP_BANKA_KREDI_KART_TAHSILAT_FIS_MAIN_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
                 ID = p.Get<int>("@RETURNID");
 
-                foreach (KrediKartFisDetayRow d1 in detaylar)
+                foreach (KrediKartFisDetayRow detay in detaylar)
                 {
                     p = new DynamicParameters();
                     // Lines flagged with ISDELETE = 1 are removed. Other lines are updated when
                     // they have an ID and inserted otherwise.
-                    if (d1.ISDELETE == 1)
+                    if (detay.ISDELETE == 1)
                     {
-                        p.Add("@ID", d1.ID);
+                        p.Add("@ID", detay.ID);
                         conn.Execute("SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_DELETE", p, transaction, commandType: CommandType.StoredProcedure);
                     }
                     else
                     {
-                        if (d1.ID != 0)
-                            p.Add("@ID", d1.ID);
+                        if (detay.ID != 0)
+                            p.Add("@ID", detay.ID);
 
                         p.Add("@BELGEID", ID);
-                        p.Add("@BANKAID", d1.BANKAID);
-                        p.Add("@TAKSITSAYISI", d1.TAKSITSAYISI);
-                        p.Add("@TOPLAMTUTAR", d1.TOPLAMTUTAR);
-                        p.Add("@ACIKLAMA", d1.ACIKLAMA);
-                        p.Add("@TAKSITATLATMA", d1.TAKSITATLATMA);
-                        p.Add("@KREDIKARTNO", d1.KREDIKARTNO);
-                        conn.ExecuteScalar<int>(d1.ID > 0 ? "SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_UPDATE" : "SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
+                        p.Add("@BANKAID", detay.BANKAID);
+                        p.Add("@TAKSITSAYISI", detay.TAKSITSAYISI);
+                        p.Add("@TOPLAMTUTAR", detay.TOPLAMTUTAR);
+                        p.Add("@ACIKLAMA", detay.ACIKLAMA);
+                        p.Add("@TAKSITATLATMA", detay.TAKSITATLATMA);
+                        p.Add("@KREDIKARTNO", detay.KREDIKARTNO);
+                        conn.ExecuteScalar<int>(detay.ID > 0 ? "SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_UPDATE" : "SP_BANKA_KREDI_KART_TAHSILAT_FIS_DETAY_INSERT", p, transaction, commandType: CommandType.StoredProcedure);
                     }
                 }
                 // Posting runs inside the same transaction, so a failure here rolls back the slip

@@ -105,13 +105,13 @@ namespace NordaVio.Servis
         public async Task MasrafSil(int Id)
         {
             // The voucher is read first only to get its date for the lock check.
-            var M =await GetMasrafList(null,Id, null);
-            DateTime BelgeTarihi = M.Masraflar[0].BELGETARIHI;
-            var K = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili",BelgeTarihi);
+            var masraf =await GetMasrafList(null,Id, null);
+            DateTime BelgeTarihi = masraf.Masraflar[0].BELGETARIHI;
+            var kilit = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili",BelgeTarihi);
 
             // A lock ID above zero means a document lock covers this date, so nothing is deleted
             // and only an error is reported.
-            if (K.ID > 0)
+            if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ.SİLME İŞLEMİ YAPILAMAZ .!!!");
                 return;
@@ -158,13 +158,13 @@ namespace NordaVio.Servis
                 BelgeTarihi = belge.Masraflar[0].BELGETARIHI;
             }
 
-            var K = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili", BelgeTarihi);
-            if (K.ID == 0 && param.main.ID > 0)
+            var kilit = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili", BelgeTarihi);
+            if (kilit.ID == 0 && param.main.ID > 0)
             {
-                K = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili", param.main.BELGETARIHI);
+                kilit = await U.GenelServis.KilitKontrol("frmMasrafFisKayitCarili", param.main.BELGETARIHI);
             }
 
-            if (K.ID > 0)
+            if (kilit.ID > 0)
             {
                 Hata("BU BELGEYE EVRAK KİLİDİ TANIMLANMIŞ .!!!");
                 return;

@@ -34,8 +34,8 @@ namespace NordaVio.Servis
 
             p = new DynamicParameters();
             p.Add("@BELGEID", belgeId);
-            IEnumerable<SayimKayitDetayRow> resultPlasiyer = await conn.QueryAsync<SayimKayitDetayRow>("SP_SAYIM_DETAY_LIST", p, commandTimeout: 600, commandType: CommandType.StoredProcedure);
-            sayimResult.detay = resultPlasiyer.ToList();
+            IEnumerable<SayimKayitDetayRow> detaySatirlari = await conn.QueryAsync<SayimKayitDetayRow>("SP_SAYIM_DETAY_LIST", p, commandTimeout: 600, commandType: CommandType.StoredProcedure);
+            sayimResult.detay = detaySatirlari.ToList();
             return sayimResult;
         }
 

@@ -29,18 +29,18 @@ namespace NordaVio.Servis
             param.Add("@ID", belgeIds.Split(",")[0]);
             var SevkiyatMainList = await conn.QueryAsync<SevkiyatKabulMainRow>("SP_DEPO_FIS_MAIN_LIST", param, commandTimeout: 600, commandType: CommandType.StoredProcedure);
 
-            SevkiyatKabulList sevkiyatKabulLîst = new SevkiyatKabulList();
+            SevkiyatKabulList sevkiyatKabul = new SevkiyatKabulList();
             // Throws if the procedure returns no row, so an unknown first id fails instead of
             // returning an empty header.
-            sevkiyatKabulLîst.sevkiyatKabulMain= SevkiyatMainList.ToList()[0];
+            sevkiyatKabul.sevkiyatKabulMain= SevkiyatMainList.ToList()[0];
 
             param = new DynamicParameters();
             param.Add("@BELGEIDS", belgeIds);
 
             var SevkiyatDetayList = await conn.QueryAsync<SevkiyatKabulDetayRow>("SP_DEPO_FIS_DETAY_TOPLU_BROWSE", param, commandTimeout: 600, commandType: CommandType.StoredProcedure);
-            sevkiyatKabulLîst.sevkiyatKabulDetay = SevkiyatDetayList.ToList();
+            sevkiyatKabul.sevkiyatKabulDetay = SevkiyatDetayList.ToList();
 
-            return sevkiyatKabulLîst;
+            return sevkiyatKabul;
         }
         #endregion
 

@@ -71,9 +71,9 @@ namespace NordaVio.Servis
             SiparisResult siparis = await GetSiparisList( Id, null, null, null, null, null, null);
             // Reads the first row of the list, so an id with no matching order throws here, before
             // the lock check and outside the try.
-            DateTime faturaTarihi = siparis.Siparisler[0].BELGETARIHI;
+            DateTime belgeTarihi = siparis.Siparisler[0].BELGETARIHI;
 
-            Kilit kilit = await U.GenelServis.KilitKontrol(formAdi, faturaTarihi);
+            Kilit kilit = await U.GenelServis.KilitKontrol(formAdi, belgeTarihi);
             // A lock record with an id above zero means the document's date falls under a lock, so
             // nothing is deleted.
             if (kilit.ID > 0)
@@ -118,16 +118,16 @@ namespace NordaVio.Servis
             {
                 formAdi = "frmSiparisKayitAlis";
             }
-            DateTime faturaTarihi = param.main.BELGETARIHI;
+            DateTime belgeTarihi = param.main.BELGETARIHI;
             // For an existing order the lock is checked against the stored date and the date sent
             // in, so changing the date cannot move a document out of or into a locked period.
             if (param.main.ID > 0)
             {
                 var siparis = await GetSiparisList(param.main.ID, null, null, null, null, null, null);
-                faturaTarihi = siparis.Siparisler[0].BELGETARIHI;
+                belgeTarihi = siparis.Siparisler[0].BELGETARIHI;
             }
 
-            Kilit kilit = await U.GenelServis.KilitKontrol(formAdi, faturaTarihi);
+            Kilit kilit = await U.GenelServis.KilitKontrol(formAdi, belgeTarihi);
             if (kilit.ID == 0 && param.main.ID > 0)
             {
                 kilit = await U.GenelServis.KilitKontrol(formAdi, param.main.BELGETARIHI);

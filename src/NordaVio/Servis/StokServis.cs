@@ -166,7 +166,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA = resizeImage(imagePath, 256, 256);
+                            item.DOSYA = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -179,7 +179,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA1 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA1 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -191,7 +191,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA2 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA2 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -203,7 +203,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA3 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA3 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -215,7 +215,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA4 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA4 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -227,7 +227,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA5 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA5 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -453,7 +453,7 @@ namespace NordaVio.Servis
             return retVal;
         }
 
-        public byte[] resizeImage(string fileName, int newWidth, int newHeight)
+        public byte[] JpegOlarakOku(string fileName)
         {
             using Image image = Image.FromFile(fileName);
             using (MemoryStream stream = new MemoryStream())
@@ -486,7 +486,7 @@ namespace NordaVio.Servis
                         {
                             try
                             {
-                                item.DOSYA1 = resizeImage(imagePath, 256, 256);
+                                item.DOSYA1 = JpegOlarakOku(imagePath);
                             }
                             catch(Exception)
                             {
@@ -502,7 +502,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA2 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA2 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -514,7 +514,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA3 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA3 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -526,7 +526,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA4 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA4 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -538,7 +538,7 @@ namespace NordaVio.Servis
                         imagePath = Path.Combine(resimDosyaYolu, imagePath);
                         if (File.Exists(imagePath))
                         {
-                            item.DOSYA5 = resizeImage(imagePath, 256, 256);
+                            item.DOSYA5 = JpegOlarakOku(imagePath);
                         }
                     }
                 }
@@ -561,7 +561,7 @@ namespace NordaVio.Servis
                     {
                         try
                         {
-                            return resizeImage(imagePath, 256, 256);
+                            return JpegOlarakOku(imagePath);
                         }
                         catch (Exception)
                         {
@@ -572,7 +572,7 @@ namespace NordaVio.Servis
             return null;
         }
 
-        public async void UrunETicaretResimleri2(List<Stok> results)
+        public async void StokResimleriniDoldur(List<Stok> results)
         {
             string resimDosyaYolu = _config.GetSection("Ayarlar").GetSection("ResimDosyaYolu").Value;
 

@@ -41,7 +41,7 @@ namespace VelbeVik.Entities
             public int ISEFATURA { get; set; }
             public string ALIAS { get; set; }
         }
-        public class PosBeklemeDetay
+        public class PosBekletmeDetay
         {
             /// <summary>
             /// FISID links each line to its receipt head.
@@ -78,7 +78,7 @@ namespace VelbeVik.Entities
         public class PosBekletmeKayitRequest
         {
             public PosBekletmeMain main { get; set; }
-            public List<PosBeklemeDetay> detay { get; set; }
+            public List<PosBekletmeDetay> detay { get; set; }
         }
         /// <summary>
         /// Basket-level promotion result; PLUNO names the product the promotion gives.

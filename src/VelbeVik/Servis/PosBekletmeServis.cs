@@ -76,7 +76,7 @@ namespace VelbeVik.Servis
         public async Task PosBekletmeEkleGuncelle(PosBekletmeKayitRequest param)
         {
             PosBekletmeMain main = param.main;
-            List<PosBeklemeDetay> detay = param.detay;
+            List<PosBekletmeDetay> detay = param.detay;
 
             DynamicParameters p;
             int mainId = 0;
