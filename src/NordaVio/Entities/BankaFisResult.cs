@@ -9,8 +9,8 @@ namespace NordaVio.Entities
     }
 
     /// <summary>
-    /// Header row of a bank slip; the amount appears three times, as TOPLAMTUTAR, DOVIZKURU and
-    /// DOVIZTUTARI, and nothing in this type keeps them in step.
+    /// Header row of a bank slip: TOPLAMTUTAR is the total, DOVIZKURU the exchange rate and
+    /// DOVIZTUTARI the currency amount; nothing in this type keeps them in step.
     /// </summary>
     public class BankaFisMainRow
     {
@@ -52,8 +52,7 @@ namespace NordaVio.Entities
         public double DOVIZKURU { get; set; }
         public double DOVIZTUTARI { get; set; }
         /// <summary>
-        /// An int used as a flag rather than a bool, so the value the storage side treats as
-        /// deleted is not fixed by this type.
+        /// An int used as a flag rather than a bool; a line sent with 1 is deleted.
         /// </summary>
         public int ISDELETE { get; set; }
     }

@@ -24,9 +24,6 @@ namespace NordaVio.Entities
         public DateTime BELGETARIHI { get; set; }
         public int VADEORTALAMAGUNU { get; set; }
         public DateTime VADEORTALAMASI { get; set; }
-        /// <summary>
-        /// Unlike the int flags elsewhere in these models, this one is a real bool.
-        /// </summary>
         public bool ISFIRMACEKI { get; set; }
 
         public double TOPLAMTUTAR { get; set; }

@@ -31,10 +31,10 @@ namespace NordaVio.Entities
         public string CARIADI { get; set; }
         public int CARIADRESID { get; set; }
         public string ADRES { get; set; }
+        public int FIYATTIPID { get; set; }
         /// <summary>
         /// ISKDVDAHIL and ISVADELI are int flags, as in the invoice header.
         /// </summary>
-        public int FIYATTIPID { get; set; }
         public int ISKDVDAHIL { get; set; }
         public int ISVADELI { get; set; }
         public string SATISTIPI { get; set; }

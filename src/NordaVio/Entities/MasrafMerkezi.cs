@@ -3,8 +3,7 @@ using System;
 namespace NordaVio.Entities
 {
     /// <summary>
-    /// Cost center with branch details and audit fields; the names are lowercase to match the
-    /// columns.
+    /// Cost center with branch details and audit fields.
     /// </summary>
     public class MasrafMerkezi
     {

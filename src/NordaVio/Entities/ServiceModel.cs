@@ -67,7 +67,7 @@ namespace NordaVio.Entities
     }
 
     /// <summary>
-    /// Login result; the field names are lowercase so they match the JSON keys.
+    /// Login result.
     /// </summary>
     public class TokenResponseModel
     {

@@ -298,7 +298,7 @@ namespace NordaVio.Servis
 
 
                 //Masraflar:zorunlu degil
-                //ALIAS: zorunlu dgeil
+                //ALIAS: zorunlu degil
                 if (param.alias != null && !string.IsNullOrEmpty(param.alias.ALIAS))
                 {
                     parameters = new DynamicParameters();

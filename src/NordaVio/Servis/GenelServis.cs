@@ -463,7 +463,7 @@ namespace NordaVio.Servis
 
         /// <summary>
         /// Spells a non-negative amount in Turkish capitals as lira and kuruş. For example, 1234.50
-        /// gives "1234,50". The lira part is padded to 18 digits and read in six groups of three,
+        /// is first written "1234,50". The lira part is padded to 18 digits and read in six groups of three,
         /// from KATRİLYON down to units. The group "001" in the BİN position becomes "BİN" rather
         /// than "BİRBİN", and "234" becomes "İKİYÜZOTUZDÖRT". The result is "BİNİKİYÜZOTUZDÖRT TL
         /// ELLİ Kr.". A negative amount puts '-' into a digit slot, and Convert.ToInt32 then

@@ -84,8 +84,8 @@ namespace NordaVio.Servis
             var list = await GetIrsaliyeList(Id,null,null,null,null,null,null);
 
 
-            // Takes the first row for this ID, so a missing note throws here and is not reported
-            // through Hata. The lock check runs before anything is deleted.
+            // Takes the first row for this ID, so a missing note throws here, and IslemYap reports
+            // the exception. The lock check runs before anything is deleted.
             var kilit = await U.GenelServis.KilitKontrol(formAdi, list.Irsaliyeler[0].BELGETARIHI);
             if (kilit.ID > 0)
             {

@@ -184,8 +184,8 @@ namespace NordaVio.Servis
                         {
                             filters.Add("@ID", detay.ID);
                         }
-                        // The first line is from the slip header. The second line is Lines take
-                        // the cash desk's cost centre, not a value sent per line.
+                        // BELGEID comes from the slip header; lines take the cash desk's cost
+                        // centre, not a value sent per line.
                         filters.Add("@BELGEID", ID);
                         filters.Add("@CARIID", detay.CARIID);
                         filters.Add("@DOVIZID", detay.DOVIZID);

@@ -138,8 +138,8 @@ namespace NordaVio.Servis
                 return;
             }
 
-            // The connection string is set before opening, because it has to be in place before
-            // the connection is opened.
+            // The connection string is set before opening, because a connection does not accept
+            // a new string while it is open.
             conn.ConnectionString = _config.GetConnectionString("ConnDB") + ";Application Name=" + U.AktifKullanici.Kullanici.USERCODE;
             if (conn.State != ConnectionState.Open)
             {

@@ -28,8 +28,8 @@ namespace VelbeVik.Entities
             public string CARIKODU { get; set; }
             public string CARIADI { get; set; }
             /// <summary>
-            /// Amounts, discounts and surcharges are doubles, each given both as a percentage and
-            /// as a total.
+            /// Amounts, discounts and surcharges are doubles; discounts (IND) and surcharges (ART)
+            /// are each given both as a percentage and as an amount.
             /// </summary>
             public double TUTAR { get; set; }
             public double INDYUZDE { get; set; }
